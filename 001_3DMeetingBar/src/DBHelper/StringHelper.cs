@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using System.Text.RegularExpressions;
+using System.Linq.Expressions;
+namespace _3DMeetingBar.DBHelper
+{
+    public static class StringHelper
+    {
+        /// <summary>
+        /// 判断是否是中文
+        /// </summary>
+        /// <param name="str"></param>
+        /// <returns></returns>
+        public static bool IsChinese(string str)
+
+        {
+            // Each character is tested on its own against the 一-龥 range. A surrogate pair
+            // therefore fails, because its halves are tested separately.
+            Regex rx = new Regex("^[一-龥]$");
+            // An empty string skips the loop and returns true. A null string throws.
+            for (int i = 0; i < str.Length; i++)
+            {
+                //单个字符匹配
+                if (!rx.IsMatch(str.Substring(i, 1)))
+                {
+                    return false;
+                }
+            }
+            return true;
+
+        }
+        /// <summary>
+        /// 排序字符串，按英文字母先后
+        /// </summary>
+        /// <param name="str1"></param>
+        /// <param name="str2"></param>
+        /// <returns></returns>
+        public static int SortStr(string str1, string str2)
+        {
+            // A comma inside either argument splits it further. For example, "a,b" and "c" give
+            // ["a","b","c"], and arr[0] is "a", which is not str1.
+            string[] arr = (str1 + "," + str2).Split(',');
+            //按首字母排序
+            CultureInfo CI = new CultureInfo(0x0804);//根据语言种类不同
+            // The sort uses the current thread culture's comparer.
+            Array.Sort(arr); //该方法仅针对英文字母进行排序
+            // Returns 1 when str1 sorts first and -1 otherwise. It never returns 0: equal strings
+            // return 1.
+            if (arr[0] == str1)
+                return 1;
+            else return -1;
+        }
+        /// <summary>
+        /// 排序列表
+        /// </summary>
+        /// <param name="arrlist"></param>
+        /// <param name="type">语言种类：1中文，其他为按笔画排序</param>
+        /// <returns></returns>
+        public static List<string> SortList(List<string> arrlist, int? type = 1)
+        {
+            // The input list is copied, so the caller's list keeps its order.
+            string[] arr = arrlist.ToArray();
+            //按首字母排序
+            if (type.Value == 1)
+            {
+                CultureInfo CI = new CultureInfo(0x0804);//根据语言种类不同
+                Array.Sort(arr);
+            }
+            else
+            {
+                CultureInfo CI = new CultureInfo(0x20804);//根据语言种类不同
+                // This changes the culture for everything that later runs on this thread, not only
+                // for this sort.
+                Thread.CurrentThread.CurrentCulture = CI;
+                Array.Sort(arr); //该方法仅针对英文字母进行排序
+            }
+            return arr.ToList();
+        }
+    }
+}

@@ -1,0 +1,215 @@
+using _3DMeetingBar.Services.Entities.Common;
+using _3DMeetingBar.Services.Entities.MyFile;
+using RestSharp;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using _3DMeetingBar.UI.UserControls.ViewModels.File;
+using _3DMeetingBar.UI.Windows.ViewModels.MeetingBar;
+
+namespace _3DMeetingBar.Services.Functions
+{
+    /// <summary>
+    /// 我的文件相关接口调用
+    /// </summary>
+    class MyFileFunc : BaseFunc
+    {
+        private static MyFileFunc m_Instance = null;
+        internal static MyFileFunc Instance
+        {
+            get
+            {
+                if (m_Instance == null)
+                {
+                    m_Instance = new MyFileFunc();
+                }
+                return m_Instance;
+            }
+        }
+
+        #region File/List  查询用户的文件列表
+        /// <summary>
+        /// 查询用户的文件列表
+        /// </summary>
+        /// <param name="memberId">用户ID</param>
+        internal RestRequestAsyncHandle GetMyFileList(string memberId, RequestEventHandler callBack)
+        {
+            var postData = new Dictionary<string, string>();
+            postData.Add("memberId", memberId);
+            return DoGetJsonAsync<List<MyFileInfo>>(ServicesManagers.FILE_LIST_API, postData, callBack, true);
+        }
+        #endregion
+
+        #region 上传文件
+        /// <summary>
+        /// 上传文件
+        /// </summary>
+        /// <param name="filePath">文件名（绝对地址）</param>
+        /// <returns></returns>
+        internal RestRequest<List<UploadInfo>> UploadFile(string filePath)
+        {
+            var result = UpdateFile<List<UploadInfo>>(ServicesManagers.FILE_UPLOAD_API + string.Format("?modelType={0}", FileSourceType.member.ToString()), filePath);
+            return result;
+        }
+
+        internal bool UploadFileAsync(string filePath, RequestEventHandler callBack)
+        {
+            var result = UpdateFileAsync<List<UploadInfo>>(ServicesManagers.FILE_UPLOAD_API + string.Format("?modelType={0}", FileSourceType.member.ToString()), filePath, callBack);
+            return result;
+        }
+
+        internal RestRequestAsyncHandle UploadAsync(string filePath, RequestEventHandler callBack)
+        {
+            var result = UpdateAsync<List<UploadInfo>>(ServicesManagers.FILE_UPLOAD_API + string.Format("?modelType={0}", FileSourceType.member.ToString()), filePath, callBack,true);
+            return result;
+        }
+        #endregion
+
+        #region 删除文件
+        /// <summary>
+        /// 删除文件
+        /// </summary>
+        /// <param name="fileId">文件ID</param>
+        internal RestRequest<string> DeleteFile(string fileId)
+        {
+            var idRequest = new IdRequest();
+            idRequest.id = fileId;
+            var result = DoPostJson<string>(ServicesManagers.FILE_DELETE_API, idRequest);
+            return result;
+        }
+        #endregion
+
+        #region File/Rename  重命名文件
+        /// <summary>
+        /// 重命名文件
+        /// </summary>
+        /// <param name="fileId">文件ID</param>
+        /// <param name="newName">文件新名称</param>
+        internal RestRequest<string> RenameFile(string fileId, string newName)
+        {
+            var request = new RenameFileRequest();
+            request.id = fileId;
+            request.newFileName = newName;
+            var result = DoPostJson<string>(ServicesManagers.FILE_RENAME_API, request);
+            return result;
+        }
+        #endregion
+
+        #region File/Detail  查询文件详情
+        /// <summary>
+        /// 查询文件详情
+        /// </summary>
+        /// <param name="fileId">文件ID</param>
+        internal RestRequest<FileDetailInfo> GetFileDetail(string fileId)
+        {
+            var postData = new Dictionary<string, string>();
+            postData.Add("id", fileId);
+            var result = DoGetJson<FileDetailInfo>(ServicesManagers.FILE_DETAIL_API, postData);
+            return result;
+        }
+        #endregion
+
+        #region 文件下载
+        private int readBytes = 102400;
+        /// <summary>
+        /// 下载文件
+        /// </summary>
+        /// <param name="fileId">文件ID</param>
+        /// <param name="DownloadUrl">下载的文件URL地址</param>
+        /// <param name="FileName">存储的位置</param> 
+        /// <param name="crc32"></param>
+        /// <param name="DownLoadFinish">下载结束委托事件</param>
+        /// <param name="SetProgressBar">进度条委托事件</param>
+        /// <returns></returns>
+        public Boolean StartDownload(string fileId, string DownloadUrl, string FileName, string crc32, FileUcVm.DownLoadFinishDelegate DownLoadFinish, FileUcVm.ProgressBarSetter SetProgressBar)
+        {
+            Boolean IsDownloading = true;
+            Int64 DownloadBytes = 0;
+            Int64 TotalBytes = 0;
+            if (string.IsNullOrWhiteSpace(DownloadUrl)) return false;
+            // create the request to get the file
+            HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(DownloadUrl);
+            if (DownloadBytes > 0)
+            {
+                request.AddRange(DownloadBytes);   // tell the server whre to start
+            }            
+            // fire off asynchronous call to start downloading the file
+            request.BeginGetResponse(ar =>
+            {   //once connected to the server, this method is called
+                var response = request.EndGetResponse(ar);  // fetch the response
+                if (TotalBytes == 0) TotalBytes = response.ContentLength;
+                using (FileStream fs = new FileStream(FileName, FileMode.OpenOrCreate))
+                {
+                    // open the response stream and start reading
+                    using (Stream str = response.GetResponseStream())
+                    {
+                        while (IsDownloading)
+                        {
+                            Byte[] buffer = new Byte[readBytes];
+                            int read = str.Read(buffer, 0, buffer.Length); // read up to readBytes
+                            if (read > 0)
+                            {
+                                fs.Write(buffer, 0, read);   // write the bytes to the file
+                                DownloadBytes += read;       // and update our counters
+                                SetProgressBar(fileId, DownloadBytes, TotalBytes);      // update our progressbar
+                            }
+                            if (DownloadBytes == TotalBytes || read <= 0)       // check for download end
+                            {
+                                IsDownloading = false;
+                                DownLoadFinish(fileId, FileName);
+                            }
+                        }
+                    }
+                }
+            }, null);
+            return true;
+        }
+
+        public Boolean StartDownload(string meetingID, string fileId, string DownloadUrl, string FileName, string crc32, MeetingDetailedWindowVm.DownLoadFinishDelegate DownLoadFinish, FileUcVm.ProgressBarSetter SetProgressBar)
+        {
+            Boolean IsDownloading = true;
+            Int64 DownloadBytes = 0;
+            Int64 TotalBytes = 0;
+            if (string.IsNullOrWhiteSpace(DownloadUrl)) return false;
+            // create the request to get the file
+            HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(DownloadUrl);
+            if (DownloadBytes > 0)
+            {
+                request.AddRange(DownloadBytes);   // tell the server whre to start
+            }
+            // fire off asynchronous call to start downloading the file
+            request.BeginGetResponse(ar =>
+            {   //once connected to the server, this method is called
+                var response = request.EndGetResponse(ar);  // fetch the response
+                if (TotalBytes == 0) TotalBytes = response.ContentLength;
+                using (FileStream fs = new FileStream(FileName, FileMode.OpenOrCreate))
+                {
+                    // open the response stream and start reading
+                    using (Stream str = response.GetResponseStream())
+                    {
+                        while (IsDownloading)
+                        {
+                            Byte[] buffer = new Byte[readBytes];
+                            int read = str.Read(buffer, 0, buffer.Length); // read up to readBytes
+                            if (read > 0)
+                            {
+                                fs.Write(buffer, 0, read);   // write the bytes to the file
+                                DownloadBytes += read;       // and update our counters
+                                SetProgressBar(fileId, DownloadBytes, TotalBytes);      // update our progressbar
+                            }
+                            if (DownloadBytes == TotalBytes || read <= 0)       // check for download end
+                            {
+                                IsDownloading = false;
+                                DownLoadFinish(meetingID,fileId, FileName);
+                            }
+                        }
+                    }
+                }
+            }, null);
+            return true;
+        }
+        #endregion
+
+    }
+}
