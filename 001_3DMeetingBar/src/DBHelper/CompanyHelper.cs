@@ -5,10 +5,7 @@ using System.Data.SQLite;
 using System.Linq;
 
 using _3DMeetingBar.Services;
-using _3DMeetingBar.Services.ServicesManagers;
 using _3DMeetingBar.Services.Entities.Common;
-using _3DMeetingBar.Services.Entities.User;
-using _3DMeetingBar.Services.Entities.Meeting;
 using _3DMeetingBar.Services.Entities.Group;
 
 namespace _3DMeetingBar.DBHelper

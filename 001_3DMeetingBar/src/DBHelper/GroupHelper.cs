@@ -1,9 +1,6 @@
 using _3DMeetingBar.Services;
 using _3DMeetingBar.Services.Entities;
-using _3DMeetingBar.Services.Entities.ConfLive;
-using _3DMeetingBar.Services.Entities.Contact;
 using _3DMeetingBar.Services.Entities.Group;
-using _3DMeetingBar.Services.Entities.Login;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using _3DMeetingBar.Services.Entities.Common;
-using _3DMeetingBar.Services.Entities.Global;
 using _3DMeetingBar.Services.Entities.MyFile;
 using _3DMeetingBar.Services.Entities.PhoneBook;
 using _3DMeetingBar.Services.Entities.Normal;
@@ -7,7 +6,6 @@ using _3DMeetingBar.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using _3DMeetingBar.FrameWork;
 using RestSharp;
 using _3DMeetingBar.Styles.CustomControl.MessageBox;
 

@@ -1,6 +1,3 @@
-using _3DMeetingBar.Utilities;
-using System.Runtime.CompilerServices;
-using System.Windows;
 namespace _3DMeetingBar.Styles.CustomControl.MessageBox
 {
     public enum MIVMessageBoxType

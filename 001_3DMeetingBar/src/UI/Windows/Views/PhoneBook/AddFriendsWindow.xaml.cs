@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using _3DMeetingBar.Services.ServicesManagers;
 using _3DMeetingBar.Styles.Common.FormValidation.ValidationRule;
-using _3DMeetingBar.Styles.CustomControl.MessageBox;
+using MessageBox = _3DMeetingBar.Styles.CustomControl.MessageBox.MessageBox;
 using _3DMeetingBar.UI.Internal.Common;
 using _3DMeetingBar.UI.Windows.ViewModels.PhoneBook;
 using _3DMeetingBar.Utilities;

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using _3DMeetingBar.UI.Internal.Common;
 using _3DMeetingBar.UI.Windows.ViewModels.PhoneBook;
-using _3DMeetingBar.Styles.CustomControl.MessageBox;
+using MessageBox = _3DMeetingBar.Styles.CustomControl.MessageBox;
 using _3DMeetingBar.UI.Windows.Views.Nornal;
 using _3DMeetingBar.UI.UserControls.Models.PhoneBook;
 
