@@ -221,8 +221,9 @@ namespace _3DMeetingBar.Services.Functions
             {
                 var request = new RestRequest(url, Method.GET);
                 BuildHead(request,isLogin);
-                // The object is serialized as a JSON body even though the method is GET.
-                request.AddJsonBody(bean);
+                // HttpWebRequest refuses a body on GET, so the object's values are sent as the query.
+                foreach (var property in bean.GetType().GetProperties())
+                    request.AddQueryParameter(property.Name, Convert.ToString(property.GetValue(bean, null)));
                 IRestResponse restResponse = m_Client.Execute(request);
                 String content = restResponse.Content;
                 returnValue = JsonConvert.DeserializeObject<RestRequest<T>>(content);
