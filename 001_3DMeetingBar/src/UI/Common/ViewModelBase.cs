@@ -1,3 +1,5 @@
+using _3DMeetingBar.DBHelper;
+using _3DMeetingBar.Services.Entities.Common;
 using System.ComponentModel;
 
 namespace _3DMeetingBar.UI.Common
@@ -12,6 +14,18 @@ namespace _3DMeetingBar.UI.Common
         protected void OnPropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// 服务器返回的提示: 成功为 null, 无返回为断线, 否则为错误码的说明
+        /// </summary>
+        internal static string ReplyError<T>(RestRequest<T> reply)
+        {
+            if (reply == null)
+                return "与服务器失去连接。";
+            if (reply.Head.Code != 200)
+                return Common_Return_ErrorHelper.GetErrorMessage(reply.Head);
+            return null;
         }
     }
 }
