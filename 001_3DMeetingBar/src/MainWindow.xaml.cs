@@ -1,17 +1,13 @@
 using System;
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
-using System.Windows.Shapes;
 using System.Windows.Threading;
 using _3DMeetingBar.DBHelper;
 using _3DMeetingBar.Services;
 using _3DMeetingBar.Services.Entities.Normal;
-using _3DMeetingBar.Services.Functions;
-using _3DMeetingBar.Styles.CustomControl.MessageBox;
 using _3DMeetingBar.UI;
 using _3DMeetingBar.UI.UserControls.Views.File;
 using _3DMeetingBar.UI.UserControls.Views.Group;
@@ -227,6 +223,8 @@ namespace _3DMeetingBar
             // connection is closed after the login screen is back.
             if (UiManager.Instance.Current3dWindow != null)
                 UiManager.Instance.CloseTdWindowEvent.Invoke();
+            // The server is told while the token is still held; the local logout goes on either way.
+            Vm.Logout();
             LoginOutPutALLOver();
             Login(false);
             SqliteHelper.Close(SqliteHelper.connection);
@@ -457,6 +455,8 @@ namespace _3DMeetingBar
             MenuDockPanel.Visibility = Visibility.Collapsed;
             ContentDockPanel.Visibility = Visibility.Collapsed;
 
+            // A login screen still shown (an expired session met during logout) is replaced.
+            LoginGrid.Children.Clear();
             LoginGrid.Children.Add(LoginUserControl);
         }
 

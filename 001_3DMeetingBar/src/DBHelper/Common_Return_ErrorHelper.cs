@@ -548,27 +548,11 @@ namespace _3DMeetingBar.DBHelper
                     return "缺少授权信息!";
                 case 200003:
                     return "生成签名发生异常!";
-                // This is the only case that acts as well as returning text. It touches WPF
-                // windows, so the call must come from the UI thread.
+                // This is the only case that acts as well as returning text: SessionExpired
+                // brings the login screen back on the UI thread.
                 case 200004:
                     //授权信息失效
-                    foreach (System.Windows.Window window in System.Windows.Application.Current.Windows)
-                    {
-                        // The login window is recognised only by its title text, so changing that
-                        // title means this loop will close it.
-                        if (window.Title == "登录")
-                            continue;
-                        // The main window stays open because it carries out the logout and login
-                        // calls below.
-                        if (window == MainWindow.Instance)
-                            continue;
-                        // Every remaining window, including open session windows, is closed before
-                        // logout begins.
-                        window.Close();
-                    }
-                    //关闭会话窗口！
-                    MainWindow.Instance.LoginOutPutALLOver();
-                    MainWindow.Instance.Login(false);
+                    SessionExpired();
                     // This text is returned after the login flow has already started, so callers
                     // may show it on top of the login window.
                     return "授权信息验证失败,请重新登录!";
@@ -665,6 +649,43 @@ namespace _3DMeetingBar.DBHelper
             }
             // Unlisted codes return null, and GetErrorMessage then falls back to head.Msg.
             return null;
+        }
+
+        /// <summary>
+        /// 授权信息失效: 关闭其他窗口, 回到登录界面. It touches WPF windows, so it runs on the UI
+        /// thread (replies of async calls come on a worker thread), and in a method of its own, so
+        /// the code lookup above needs no WPF type.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void SessionExpired()
+        {
+            if (System.Windows.Application.Current == null || MainWindow.Instance == null)
+                return;
+            if (!System.Windows.Application.Current.Dispatcher.CheckAccess())
+            {
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(new System.Action(SessionExpired));
+                return;
+            }
+            // Already at the login screen: another reply of the same session got here first.
+            if (MainWindow.Instance.Vm.IsLogin)
+                return;
+            foreach (System.Windows.Window window in System.Windows.Application.Current.Windows)
+            {
+                // The login window is recognised only by its title text, so changing that
+                // title means this loop will close it.
+                if (window.Title == "登录")
+                    continue;
+                // The main window stays open because it carries out the logout and login
+                // calls below.
+                if (window == MainWindow.Instance)
+                    continue;
+                // Every remaining window, including open session windows, is closed before
+                // logout begins.
+                window.Close();
+            }
+            //关闭会话窗口！
+            MainWindow.Instance.LoginOutPutALLOver();
+            MainWindow.Instance.Login(false);
         }
     }
 }

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
 using System.IO;
-using System.Linq;
-using System.Web;
 
 namespace _3DMeetingBar.DBHelper
 {
@@ -20,9 +18,9 @@ namespace _3DMeetingBar.DBHelper
         static SqliteHelper()
         {
             DbPath = AppDomain.CurrentDomain.BaseDirectory;
-            // The relative data source resolves against the process's working directory rather
-            // than DbPath.
-            connection = new SQLiteConnection("DataSource = MeetingBarData.s3db");
+            // The data file lies in DbPath, beside the program, whatever the working directory
+            // (the autostart shortcut starts in Media\).
+            connection = CreateDatabaseConnection();
             Open(connection);
         }
 

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Text.RegularExpressions;
-using System.Linq.Expressions;
 namespace _3DMeetingBar.DBHelper
 {
     public static class StringHelper

@@ -5,9 +5,6 @@ using _3DMeetingBar.Services.Entities.Normal;
 using _3DMeetingBar.Utilities;
 using System;
 using System.Collections.Generic;
-using System.Windows;
-using RestSharp;
-using _3DMeetingBar.Styles.CustomControl.MessageBox;
 
 namespace _3DMeetingBar.Services.Functions
 {
@@ -178,6 +175,8 @@ namespace _3DMeetingBar.Services.Functions
             postData.areaCode = areaCode;
             postData.mobile = mobile;
             postData.smsCode = code;
+            postData.unionId = unionId;
+            postData.platformCode = "pc";
             postData.device = "windows";
             return DoPostJson<LoginInfo>(ServicesManagers.WX_MOBOLE_BINDING_V2, postData);
         }

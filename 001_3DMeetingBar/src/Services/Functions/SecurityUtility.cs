@@ -25,9 +25,18 @@ namespace _3DMeetingBar.Services.Functions
             }
             catch
             {
-                MessageBox.Show("启动组策略编辑器（按WIN+R，并输入gpedit.msc），点击计算机配置 - Windows设置 - 安全设置 - 本地策略 - 安全选项，并在右侧找到“系统加密：将FIPS兼容算法用于加密、哈希和签名”），将状态改为已禁用", "提示");
+                ShowFipsTip();
             }
             return rs;
+        }
+
+        /// <summary>
+        /// The tip has a method of its own, so the hash itself needs no WPF type.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void ShowFipsTip()
+        {
+            MessageBox.Show("启动组策略编辑器（按WIN+R，并输入gpedit.msc），点击计算机配置 - Windows设置 - 安全设置 - 本地策略 - 安全选项，并在右侧找到“系统加密：将FIPS兼容算法用于加密、哈希和签名”），将状态改为已禁用", "提示");
         }
 
         internal static string Encrypt(this String sourceString, String key, String iv)

@@ -1,6 +1,5 @@
 using System.Windows;
-using System.Windows.Controls;
-using _3DMeetingBar.Services.ServicesManagers;
+using _3DMeetingBar.Services;
 using _3DMeetingBar.UI.Windows.ViewModels.Nornal;
 
 namespace _3DMeetingBar.UI.Windows.Views.Nornal
