@@ -562,12 +562,13 @@ namespace _3DMeetingBar.DBHelper
                 }
                 SqliteParameterList.Add(SqliteHelper.CreateInParameter("@RealName", item.memberRealName, System.Data.DbType.String, 50));
                 SqliteParameterList.Add(SqliteHelper.CreateInParameter("@NickName", nickName, System.Data.DbType.String, 50));
-                // One remote call is made per participant inside the loop. When the response is
-                // null, @MemberHeadImg is never added, so the statement below runs with that
-                // parameter unbound. When Body is empty, the [0] index throws.
+                // One remote call is made per participant inside the loop. Without a reply or an
+                // entry, the head image sent with the participant is kept.
                 RestRequest<List<PhoneBookDetailInfo>> res = PhoneBookFunc.Instance.GetPhoneBookDetailList(new List<string> { item.memberId });
-                if (res != null)
+                if (res != null && res.Body != null && res.Body.Count > 0)
                     SqliteParameterList.Add(SqliteHelper.CreateInParameter("@MemberHeadImg", res.Body[0].headImg, System.Data.DbType.String, 50));
+                else
+                    SqliteParameterList.Add(SqliteHelper.CreateInParameter("@MemberHeadImg", item.memberHeadImg, System.Data.DbType.String, 50));
 
                 if (IsExist)
                 {
@@ -707,7 +708,7 @@ namespace _3DMeetingBar.DBHelper
             List<MeetingParticipant> listAll = GetMeetingParticipantList<MeetingParticipant>(ListData[0].meetingId);
             listAll.ForEach(it => {
                 if (ListData.Where(DataItem => DataItem.memberId == it.memberId).Count() < 1)
-                    DeleteMeetingParticipantItem(it.meetingId, it.memberId);
+                    DeleteMeetingParticipantItem(ListData[0].meetingId, it.memberId);
             });
         }
         /// <summary>

@@ -1,5 +1,3 @@
-using _3DMeetingBar.IM;
-using _3DMeetingBar.Styles.CustomControl.SharePciture;
 using _3DMeetingBar.UI.Windows.ViewModels.MeetingBar;
 using _3DMeetingBar.Utilities;
 using CefSharp;

@@ -16,7 +16,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using _3DMeetingBar.Services.Entities.Document;
 
 namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
 {
@@ -289,7 +288,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                 if (checkResult != null)
                 {
                     //发起会议异常
-                    MessageBoxCustom.Show(string.Format("添加人数超过当前{0}人会议室规模，请重新选择", roomitem.Type == "0" ? roomitem.Scale : "5"), "提示");
+                    MessageBoxCustom.Show(checkResult, "提示");
                     return;
                 }
 
@@ -586,6 +585,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
 
             // The shared list is reset before the seat window opens, for each seating session.
             ServicesManagers.LstParticipantIds = new List<string>();
+            ServicesManagers.ParticipantIds = Vm.request.participantIds.Count > 0 ? new List<string>(Vm.request.participantIds) : new List<string> { ServicesManagers.UserDetail.id };
             MeetingRoomSceneWindow setSeatPage = new MeetingRoomSceneWindow(Item.Scale);
             setSeatPage.ConfirmOverEvent -= ConfirmOverFunc;
             setSeatPage.ConfirmOverEvent += ConfirmOverFunc;

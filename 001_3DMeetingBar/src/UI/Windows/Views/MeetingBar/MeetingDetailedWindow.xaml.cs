@@ -82,7 +82,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
 
         private void CancelButton_OnClick(object sender, RoutedEventArgs e)
         {
-            var result = MessageBox.Show("您确定要结束当前会议吗？", "取消会议", MessageBoxButton.YesNo);
+            var result = MessageBox.Show("您确定要取消当前会议吗？", "取消会议", MessageBoxButton.YesNo);
             if (result == MessageBoxResult.Yes)
             {
                 var tag = ((Button)sender).Tag.ToString();
@@ -120,6 +120,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                     }
                     if (item != null && item.NickName == "删除")
                         Vm.ParticipantsListSource.RemoveAt(Vm.ParticipantsListSource.Count - 1);
+                    item = Vm.ParticipantsListSource.LastOrDefault();
                     if (item != null && item.NickName == "添加")
                         Vm.ParticipantsListSource.RemoveAt(Vm.ParticipantsListSource.Count - 1);
                 }
@@ -273,14 +274,14 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                         BrowserWindow.Instance.ShowDialog();
                     }
                 }
-                else if ("pdf".Contains(fileName.ToLower()))
+                else if (fileName.ToLower() == "pdf")
                 {
                     if (BrowserWindow.Instance.Init(urlPath, 1))
                     {
                         BrowserWindow.Instance.ShowDialog();
                     }
                 }
-                else if ("mp4;avi;rmvb".Contains(fileName.ToLower()))
+                else if ("mp4;avi;rmvb".Split(';').Contains(fileName.ToLower()))
                 {
                     if (BrowserWindow.Instance.Init(urlPath, 2))
                     {

@@ -2,9 +2,6 @@ using System.ComponentModel;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using _3DMeetingBar.Styles.CustomControl.ErrorReportingBox;
-using _3DMeetingBar.Styles.CustomControl.Mask;
-using _3DMeetingBar.UI.Windows.ViewModels.EntranceGuard;
 using MessageBox = _3DMeetingBar.Styles.CustomControl.MessageBox.MessageBox;
 
 namespace _3DMeetingBar.UI.Windows.Views.MeetingBar

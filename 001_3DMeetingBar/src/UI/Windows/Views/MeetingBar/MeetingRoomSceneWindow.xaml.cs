@@ -62,6 +62,12 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
 
         private void ViewButton_OnClick(object sender, RoutedEventArgs e)
         {
+            // 查看场景图片
+            var scene = Vm.ListRoomSceneSource.FirstOrDefault(it => it.Id == (sender as Button).Tag?.ToString());
+            if (scene != null && !string.IsNullOrWhiteSpace(scene.Url) && BrowserWindow.Instance.Init(scene.Url, 0))
+            {
+                BrowserWindow.Instance.ShowDialog();
+            }
         }
 
         private Button oldbtn;

@@ -9,15 +9,12 @@ using _3DMeetingBar.DBHelper;
 using _3DMeetingBar.Services.Entities.MeetingBar;
 using _3DMeetingBar.Services.Entities.PhoneBook;
 using _3DMeetingBar.Services.Functions;
-using _3DMeetingBar.Services.ServicesManagers;
 using _3DMeetingBar.Styles.CustomControl.MessageBox;
 using _3DMeetingBar.UI.UserControls.Models.Group;
 using _3DMeetingBar.UI.UserControls.Models.PhoneBook;
 using _3DMeetingBar.UI.UserControls.Views.MeetingBar;
 using _3DMeetingBar.UI.Windows.ViewModels.Common;
-using _3DMeetingBar.UI.Windows.ViewModels.Group;
 using _3DMeetingBar.UI.Windows.ViewModels.MeetingBar;
-using Meeting3D;
 using MessageBox = System.Windows.MessageBox;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using Point = System.Windows.Point;
@@ -68,7 +65,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             DataContext = Vm;
             // Each non-null cell that isn't "k" (any case) becomes one SeatUc; a "k" cell still
             // keeps its column spacing, because the margin depends on j.
-            for (int i = 0; i<ssb.seat.Count; i++)
+            for (int i = 0; ssb.seat != null && i<ssb.seat.Count; i++)
             {
                 for (int j = 0; j < ssb.seat[i].Count; j++)
                 {
@@ -117,7 +114,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                                         {
                                             List<string> listid = new List<string>();
                                             listid.Add(select.memberId);
-                                          List<PhoneBookDetailInfo> pdi=  PhoneBookFunc.Instance.GetPhoneBookDetailList(listid).Body;
+                                          List<PhoneBookDetailInfo> pdi=  PhoneBookFunc.Instance.GetPhoneBookDetailList(listid)?.Body;
                                             if (pdi != null)
                                                 su.Vm.Name = pdi.First().realName;
 
