@@ -102,8 +102,8 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.MeetingBar
             {
                 MeetingHelper.Instance.DeleteMeetingItemByBatch(item.MeetingId);
             }
-            // 版本变了的会议也要重新取详情
-            var detailIds = list.Where(s => local.Any(it => it.MeetingId == s.id && it.VersionId != s.versionNo)).Select(s => s.id).ToList();
+            // 版本变了的会议和详情还没取到的会议也要取详情
+            var detailIds = list.Where(s => local.Any(it => it.MeetingId == s.id && (it.VersionId != s.versionNo || string.IsNullOrEmpty(it.StartTime)))).Select(s => s.id).ToList();
             var newIds = new List<string>();
             MeetingHelper.Instance.ModifyMeetingList(list, ref newIds);
             detailIds.AddRange(newIds);
