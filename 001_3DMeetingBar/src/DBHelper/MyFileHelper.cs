@@ -112,7 +112,7 @@ namespace _3DMeetingBar.DBHelper
                 parms.Add(SqliteHelper.CreateInParameter("@Status", "", DbType.String, 50));
                 parms.Add(SqliteHelper.CreateInParameter("@IsConverted", "", DbType.String, 50));
                 parms.Add(SqliteHelper.CreateInParameter("@FileSize", item.fileSize, DbType.String, 50));
-                parms.Add(SqliteHelper.CreateInParameter("@Time", DateTime.Now, DbType.String, 50));
+                parms.Add(SqliteHelper.CreateInParameter("@Time", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), DbType.String, 50));
                 parms.Add(SqliteHelper.CreateInParameter("@FileType", item.fileType, DbType.String, 50));
                 // As with the cloud list, an existing row keeps its download flag and save
                 // location.
@@ -259,7 +259,7 @@ namespace _3DMeetingBar.DBHelper
                 return false;
             }
             int i = SqliteHelper.ExecuteNonQuery(strSql, parms.ToArray());
-            return (i <=0);
+            return (i > 0);
         }
 
         /// <summary>
@@ -293,7 +293,7 @@ namespace _3DMeetingBar.DBHelper
                 return false;
             }
             int i = SqliteHelper.ExecuteNonQuery(strSql, parms.ToArray());
-            return (i <= 0);
+            return (i > 0);
         }
     }
 }

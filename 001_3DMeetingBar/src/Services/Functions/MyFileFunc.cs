@@ -139,7 +139,7 @@ namespace _3DMeetingBar.Services.Functions
             {   //once connected to the server, this method is called
                 var response = request.EndGetResponse(ar);  // fetch the response
                 if (TotalBytes == 0) TotalBytes = response.ContentLength;
-                using (FileStream fs = new FileStream(FileName, FileMode.OpenOrCreate))
+                using (FileStream fs = new FileStream(FileName, FileMode.Create))
                 {
                     // open the response stream and start reading
                     using (Stream str = response.GetResponseStream())
@@ -183,7 +183,7 @@ namespace _3DMeetingBar.Services.Functions
             {   //once connected to the server, this method is called
                 var response = request.EndGetResponse(ar);  // fetch the response
                 if (TotalBytes == 0) TotalBytes = response.ContentLength;
-                using (FileStream fs = new FileStream(FileName, FileMode.OpenOrCreate))
+                using (FileStream fs = new FileStream(FileName, FileMode.Create))
                 {
                     // open the response stream and start reading
                     using (Stream str = response.GetResponseStream())

@@ -34,5 +34,25 @@ namespace _3DMeetingBar.UI.UserControls.Models.File
             get { return saveWay; }
             set { saveWay = value; OnPropertyChanged("SaveWay"); }
         }
+
+        private bool isDownloading;
+        /// <summary>
+        /// 正在下载
+        /// </summary>
+        public bool IsDownloading
+        {
+            get { return isDownloading; }
+            set { isDownloading = value; OnPropertyChanged("IsDownloading"); }
+        }
+
+        private double progress;
+        /// <summary>
+        /// 下载进度(0-100)
+        /// </summary>
+        public double Progress
+        {
+            get { return progress; }
+            set { progress = value; OnPropertyChanged("Progress"); }
+        }
     }
 }

@@ -5,14 +5,10 @@ namespace _3DMeetingBar.UI.UserControls.Views.Setting
     using _3DMeetingBar.Services;
     using _3DMeetingBar.Services.Functions;
     using ViewModels.Setting;
-    using _3DMeetingBar.Services.Entities.Login;
     using _3DMeetingBar.Services.Entities.PhoneBook;
     using _3DMeetingBar.Services.Entities.Common;
     using _3DMeetingBar.Utilities;
-    using Services.Managers;
-    using Services.Functions.Serialize;
     using Styles.CustomControl.MessageBox;
-    using Styles.CustomControl.Helper;
 
     /// <summary>
     /// DownLoadUc.xaml 的交互逻辑

@@ -13,7 +13,6 @@ namespace _3DMeetingBar.UI.UserControls.Views.Setting
     using _3DMeetingBar.Utilities;
 
     using _3DMeetingBar.Services.Entities.Common;
-    using _3DMeetingBar.Services.Http;
     using static _3DMeetingBar.Services.ServicesManagers;
     using MessageBox = _3DMeetingBar.Styles.CustomControl.MessageBox.MessageBox;
 
@@ -129,6 +128,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Setting
                 // Clears the content panel before switching menus, so this control is detached
                 // from it before the meeting view loads.
                 MainWindow.Instance.ContentDockPanel.Children.Clear();
+                MainWindow.Instance.MeetingBarRadioButton.IsChecked = true;
                 MainWindow.Instance.MainMenuChangedFunc("MeetingBar");
             }
             else

@@ -160,9 +160,9 @@ namespace _3DMeetingBar.UI.UserControls.Views.Setting
             // Writing under HKLM Run needs administrator rights. Any failure here is only shown to
             // the user, and AutoStart is still saved as false afterwards.
             var registryKey = Registry.LocalMachine;
-            var key = registryKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
             try
             {
+                var key = registryKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
                 key.DeleteValue("3D会吧");
                 registryKey.Close();
             }
@@ -228,9 +228,11 @@ namespace _3DMeetingBar.UI.UserControls.Views.Setting
             // so the stored setting stays as it was.
             if (!System.IO.File.Exists(strPath)) return;
             var registryKey = Registry.LocalMachine;
-            var run = registryKey.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
+            RegistryKey run;
+            try { run = registryKey.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run"); }
+            catch (System.Exception ex) { MessageBox.Show(ex.Message.ToString(), "温馨提示"); run = null; }
             //注册表中不存在对应启动项时 创建快捷方式并写入注册表
-            if (run.GetValue("ControlPanasonic.exe") == null)
+            if (run != null && run.GetValue("3D会吧") == null)
             {
                 // The result of Create is not checked. The Run value written next points at the
                 // shortcut, not directly at the executable.

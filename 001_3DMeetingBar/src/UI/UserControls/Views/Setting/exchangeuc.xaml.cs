@@ -7,12 +7,9 @@ namespace _3DMeetingBar.UI.UserControls.Views.Setting
     using _3DMeetingBar.Services;
     using _3DMeetingBar.Services.Functions;
     using ViewModels.Setting;
-    using _3DMeetingBar.Services.Entities.Login;
     using _3DMeetingBar.Services.Entities.PhoneBook;
     using _3DMeetingBar.Services.Entities.Common;
     using _3DMeetingBar.Utilities;
-    using Services.Managers;
-    using Services.Functions.Serialize;
     using Windows.Models.MeetingBar;
     using Views.Group;
     using MessageBox = Styles.CustomControl.MessageBox.MessageBox;
@@ -189,7 +186,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Setting
             ExchangeCodeTextBox.Text = "";
             ContinuationCodeTextBox.Text = "";
             var restRequest = NornalFunc.Instance.GetUserDetail("");
-            if (restRequest == null)
+            if (restRequest == null || restRequest.Head.Code != 200)
             {
                 return false;
             }

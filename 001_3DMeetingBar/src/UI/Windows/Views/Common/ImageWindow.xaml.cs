@@ -144,8 +144,8 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
                     }
                     MainViewbox.Width = Vm.ViewImgWidth;
                     MainViewbox.Height = Vm.ViewImgHeight;
-                    MainImg.Width = bmp.Width;
-                    MainImg.Height = bmp.Height;
+                    MainImg.Width = Vm.ViewImgWidth;
+                    MainImg.Height = Vm.ViewImgHeight;
                     MainImg.Source = imageSource;
                 }
                 else

@@ -1,11 +1,7 @@
 using System.Linq;
-using System.Web.UI;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using _3DMeetingBar.UI.Services.MediaDevicesManager;
-using _3DMeetingBar.UI.Services.SettingsManager;
-using _3DMeetingBar.UI.Services.SettingsManager.Enum;
 using _3DMeetingBar.UI.Windows.Models.Common;
 using _3DMeetingBar.UI.Windows.ViewModels.Common;
 
@@ -26,8 +22,8 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
         }
 
         /// <summary>
-        /// With nothing selected, OK falls back to the first camera but does not call SaveCamera on
-        /// that path; with no cameras it returns false.
+        /// With nothing selected, OK falls back to the first camera and saves it; with no cameras it
+        /// returns false.
         /// </summary>
         private void OK_OnClick(object sender, RoutedEventArgs e)
         {
@@ -42,6 +38,7 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
                     if (Vm.CameraSource.Count() > 0)
                     {
                         Vm.SelectedCamera = Vm.CameraSource[0];
+                        Vm.SaveCamera();
                         DialogResult = true;
                     }
                     else

@@ -12,7 +12,6 @@ using _3DMeetingBar.UI.Windows.ViewModels.Mine;
 using _3DMeetingBar.UI.Windows.Views.Common;
 using _3DMeetingBar.UI.Windows.Views.MeetingBar;
 using _3DMeetingBar.Utilities;
-using Meeting3d;
 using Microsoft.Win32;
 using Image = System.Drawing.Image;
 using MessageBox = _3DMeetingBar.Styles.CustomControl.MessageBox;
