@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using _3DMeetingBar.Services;
-using _3DMeetingBar.Services.HttpApi;
 using static _3DMeetingBar.Services.ServicesManagers;
 using MessageBox = _3DMeetingBar.Styles.CustomControl.MessageBox.MessageBox;
 using _3DMeetingBar.UI.UserControls.Models.Group;

@@ -1,5 +1,4 @@
 using _3DMeetingBar.Services;
-using _3DMeetingBar.Styles.APage;
 using _3DMeetingBar.UI.UserControls.Models.Group;
 using _3DMeetingBar.UI.UserControls.ViewModels.Group;
 using _3DMeetingBar.UI.UserControls.Views.MeetingBar;

@@ -18,7 +18,6 @@ using System.Collections.ObjectModel;
 using System.Data;
 using _3DMeetingBar.UI.Windows.ViewModels.Common;
 using _3DMeetingBar.UI.UserControls.Views.Nornal;
-using ZXing;
 using System.Windows.Threading;
 using MessageBox = _3DMeetingBar.Styles.CustomControl.MessageBox.MessageBox;
 using GroupItem = _3DMeetingBar.UI.UserControls.Models.Group.GroupItem;
@@ -173,7 +172,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
             Vm.HaveSearch = true;
             string keyWord = SearchTextBox.Text.Trim();
             Vm.Search(keyWord);
-            GroupListView.ItemsSource = Vm.SearchListSource;
+            GroupListView.SetBinding(ItemsControl.ItemsSourceProperty, "SearchListSource");
         }
         /// <summary>
         /// 取消搜索

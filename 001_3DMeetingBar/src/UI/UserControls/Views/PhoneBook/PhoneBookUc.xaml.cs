@@ -8,12 +8,10 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using _3DMeetingBar.Services;
-using _3DMeetingBar.Services.ServicesManangers;
 using _3DMeetingBar.UI.UserControls.Models.PhoneBook;
 using _3DMeetingBar.UI.UserControls.ViewModels.PhoneBook;
 using _3DMeetingBar.UI.Windows.Views;
 using _3DMeetingBar.UI.Windows.Views.PhoneBook;
-using _3DMeetingBar.UI.Windows.Views.Setting;
 using _3DMeetingBar.Utilities;
 using CefSharp;
 

@@ -9,8 +9,8 @@ namespace _3DMeetingBar.UI.Windows.Views.Nornal
     public partial class MessageHowWindow : WindowBase
     {
         /// <summary>
-        /// Stays None until a button is clicked; closing the window any other way leaves it
-        /// unchanged.
+        /// None again at each show, until a button is clicked; closing the window any other way
+        /// leaves it None.
         /// </summary>
         private MessageBoxResult mbr;
         public MessageBoxResult Mbr { get => mbr; set => mbr = value; }
@@ -32,6 +32,7 @@ namespace _3DMeetingBar.UI.Windows.Views.Nornal
         public MessageHowWindow()
         {
             InitializeComponent();
+            IsVisibleChanged += (s, e) => { if (IsVisible) Mbr = MessageBoxResult.None; };
         }
 
         private void ConfirmButton_OnClick(object sender, RoutedEventArgs e)

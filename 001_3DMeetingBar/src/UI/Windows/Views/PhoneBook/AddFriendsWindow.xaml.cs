@@ -1,10 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using _3DMeetingBar.Services.ServicesManagers;
-using _3DMeetingBar.Styles.Common.FormValidation.ValidationRule;
 using MessageBox = _3DMeetingBar.Styles.CustomControl.MessageBox.MessageBox;
-using _3DMeetingBar.UI.Internal.Common;
 using _3DMeetingBar.UI.Windows.ViewModels.PhoneBook;
 using _3DMeetingBar.Utilities;
 using _3DMeetingBar.Services.Entities.Normal;

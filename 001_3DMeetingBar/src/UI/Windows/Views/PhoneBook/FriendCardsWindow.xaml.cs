@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using _3DMeetingBar.UI.Internal.Common;
 using _3DMeetingBar.UI.Windows.ViewModels.PhoneBook;
 using MessageBox = _3DMeetingBar.Styles.CustomControl.MessageBox;
 using _3DMeetingBar.UI.Windows.Views.Nornal;
