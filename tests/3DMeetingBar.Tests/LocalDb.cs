@@ -1,4 +1,6 @@
 using System.IO;
+using System.Runtime.CompilerServices;
+using System.Text;
 using _3DMeetingBar.DBHelper;
 using _3DMeetingBar.Services;
 using _3DMeetingBar.Services.Entities.Normal;
@@ -13,6 +15,14 @@ namespace _3DMeetingBar.Tests
     internal static class LocalDb
     {
         private static readonly object Gate = new object();
+
+        /// <summary>GB2312, which StringUtility.GetFirstLetter reads, is built into .NET Framework but not into .NET.</summary>
+        [ModuleInitializer]
+        internal static void RegisterCodePages()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         private static bool ready;
 
         internal static void Fresh(string mobile)
