@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using _3DMeetingBar.DBHelper;
 using _3DMeetingBar.Services.Entities.Normal;
+using _3DMeetingBar.Services.Entities.PhoneBook;
 using _3DMeetingBar.Services.Functions;
 using _3DMeetingBar.UI.Common;
 
@@ -83,6 +84,9 @@ namespace _3DMeetingBar.UI.Windows.ViewModels.PhoneBook
             if (reply.Body == null || reply.Body.Count == 0)
                 return "添加失败。";
             userId = reply.Body[0].id;
+            // GetPhoneBookInfo lists only rows with [userType], which ModifyPhoneBookList writes and AddPhoneBookDetail does not
+            var newIds = new List<string>();
+            PhoneBookHelper.Instance.ModifyPhoneBookList(new List<PhoneBookItemInfo>() { new PhoneBookItemInfo() { friendId = userId, friendAreaCode = reply.Body[0].areaCode, nickName = nickName, phoneBook = "1" } }, ref newIds);
             PhoneBookHelper.Instance.AddPhoneBookDetail(reply.Body);
             return null;
         }

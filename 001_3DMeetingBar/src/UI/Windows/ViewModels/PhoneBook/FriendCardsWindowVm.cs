@@ -76,7 +76,12 @@ namespace _3DMeetingBar.UI.Windows.ViewModels.PhoneBook
             if (error != null)
                 return error;
             if (reply.Body != null)
+            {
+                // GetPhoneBookInfo lists only rows with [userType], which ModifyPhoneBookList writes and AddPhoneBookDetail does not
+                var newIds = new List<string>();
+                PhoneBookHelper.Instance.ModifyPhoneBookList(new List<PhoneBookItemInfo>() { new PhoneBookItemInfo() { friendId = Id, friendAreaCode = areaCode, nickName = Name, phoneBook = "1" } }, ref newIds);
                 PhoneBookHelper.Instance.AddPhoneBookDetail(reply.Body);
+            }
             PhoneBookHelper.Instance.UpdateNickName(Id, Name);
             return null;
         }
