@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using _3DMeetingBar.DBHelper;
 using _3DMeetingBar.Services;
@@ -29,22 +27,6 @@ namespace _3DMeetingBar.Tests
             Server.Ensure();
             LocalDb.Fresh("13800000000");
             File.Delete(LoginUcVm.CacheFile);
-        }
-
-        /// <summary>
-        /// The code the VM asked for, read from the server's console where Server.Code reads it (asking again
-        /// through Server.Code would race with the console line of the VM's own request).
-        /// </summary>
-        private static string SentCode(string mobile, string type)
-        {
-            var codes = (ConcurrentDictionary<string, string>)typeof(Server)
-                .GetField("Codes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            for (int i = 0; i < 100; i++)
-            {
-                if (codes.TryRemove(mobile + "/" + type, out string code)) return code;
-                Thread.Sleep(50);
-            }
-            throw new TimeoutException("no code on the console");
         }
 
         /// <summary>What LoginUc_LoadSuccessEvent does with the main window's VM after a sign-in.</summary>
@@ -101,7 +83,7 @@ namespace _3DMeetingBar.Tests
             string mobile = Server.NewMobile();
             var login = new LoginUcVm();
             Assert.Null(login.GetIdCode(mobile, CodeType.REGISTER));
-            string code = SentCode(mobile, CodeType.REGISTER);
+            string code = Server.SentCode(mobile, CodeType.REGISTER);
             Assert.Equal("验证码错误", login.Register(mobile, code == "000000" ? "111111" : "000000", Pwd));
             Assert.Null(login.Register(mobile, code, Pwd));
             Assert.Null(login.Login(mobile, Pwd));
@@ -114,7 +96,7 @@ namespace _3DMeetingBar.Tests
             string mobile = Server.SignedIn("old12345");
             var login = new LoginUcVm();
             Assert.Null(login.GetIdCode(mobile, CodeType.FORGET_PASSWORD_API));
-            Assert.Null(login.ForgetPassword(mobile, SentCode(mobile, CodeType.FORGET_PASSWORD_API), "new12345"));
+            Assert.Null(login.ForgetPassword(mobile, Server.SentCode(mobile, CodeType.FORGET_PASSWORD_API), "new12345"));
             Assert.Equal("密码错误!", login.Login(mobile, "old12345"));
             Assert.Null(login.Login(mobile, "new12345"));
         }
@@ -132,7 +114,7 @@ namespace _3DMeetingBar.Tests
             Assert.Equal("852", Assert.Single(bind.SearchListSource).code);
             bind.CurrentAreaCode = "86";
             Assert.Null(bind.GetIdCode(mobile, CodeType.BINDING_MOBILE));
-            Assert.Null(bind.WeChatBindingMobile(mobile, SentCode(mobile, CodeType.BINDING_MOBILE)));
+            Assert.Null(bind.WeChatBindingMobile(mobile, Server.SentCode(mobile, CodeType.BINDING_MOBILE)));
 
             var wx = NornalFunc.Instance.WeChatLogin(unionId, "wx", "");
             Assert.Equal(200, wx.Head.Code);

@@ -191,8 +191,7 @@ namespace _3DMeetingBar.Tests
             Assert.Equal(next, vm.SendCodeMobile);
             Assert.Equal(60, vm.SendIdCodeTime);
             Assert.False(vm.IsGetIdCode);
-            Thread.Sleep(300);
-            string code = Server.Code(next, CodeType.CHANGE_MOBILE);
+            string code = Server.SentCode(next, CodeType.CHANGE_MOBILE);
             Assert.Equal("请先获取该手机号的验证码", vm.UpdataMobile(Server.NewMobile(), code));
             Assert.Equal("验证码错误", vm.UpdataMobile(next, code == "000000" ? "111111" : "000000"));
             code = Server.Code(next, CodeType.CHANGE_MOBILE);
@@ -214,8 +213,7 @@ namespace _3DMeetingBar.Tests
             Assert.Null(set.GetIdCode("86", mobile, CodeType.UPDATA_PASSWORD_WX));
             Assert.Equal(60, set.SendIdCodeTime);
             Assert.False(set.IsGetIdCode);
-            Thread.Sleep(300);
-            Assert.Null(set.SetPassword(Server.Code(mobile, CodeType.UPDATA_PASSWORD_WX), "set12345"));
+            Assert.Null(set.SetPassword(Server.SentCode(mobile, CodeType.UPDATA_PASSWORD_WX), "set12345"));
             Assert.Equal(200, NornalFunc.Instance.Login("86", mobile, "set12345").Head.Code);
             Assert.Equal("手机号尚未注册，请重新输入!", set.GetIdCode("86", Server.NewMobile(), CodeType.UPDATA_PASSWORD_WX));
         }
@@ -298,7 +296,7 @@ namespace _3DMeetingBar.Tests
             SignedInWithDb();
             var vm = new DownLoadUcVm();
             Assert.Null(vm.GetMeetingLink());
-            Assert.Equal("http://127.0.0.1:5180/h5", vm.MeetingLink);
+            Assert.Equal("http://127.0.0.1:5180/h5/", vm.MeetingLink);
             Assert.Equal(new byte[] { 137, 80, 78, 71 }, vm.QrCodeImage.Take(4));
         }
     }

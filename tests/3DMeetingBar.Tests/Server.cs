@@ -68,13 +68,18 @@ namespace _3DMeetingBar.Tests
         internal static string Code(string mobile, string type)
         {
             Ensure();
-            Codes.TryRemove(mobile + "/" + type, out _);
             var reply = NornalFunc.Instance.GetIdCode("86", mobile, type, false);
             if (reply == null || reply.Head.Code != 200)
                 throw new InvalidOperationException("no code: " + reply?.Head.Msg);
+            return SentCode(mobile, type);
+        }
+
+        /// <summary>The code of the one request just sent for this number (by the test or by a view model), read from the console.</summary>
+        internal static string SentCode(string mobile, string type)
+        {
             for (int i = 0; i < 100; i++)
             {
-                if (Codes.TryGetValue(mobile + "/" + type, out string code)) return code;
+                if (Codes.TryRemove(mobile + "/" + type, out string code)) return code;
                 Thread.Sleep(50);
             }
             throw new TimeoutException("no code on the console");
