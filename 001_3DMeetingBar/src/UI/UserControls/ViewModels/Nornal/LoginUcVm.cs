@@ -13,7 +13,7 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.Nornal
     /// <summary>
     /// 登录视图模型(登录/自动登录/注册/忘记密码/扫码登录/区号/绑定手机)
     /// </summary>
-    public class LoginUcVm : ViewModelBase
+    public class LoginUcVm : AreaCodeVmBase
     {
         /// <summary>
         /// 登录缓存文件(JSON), 密码加密保存
@@ -24,7 +24,6 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.Nornal
 
         public LoginUcVm()
         {
-            CurrentAreaCode = "86";
             Cache = ReadLoginCache();
             if (Cache != null)
             {
@@ -40,63 +39,6 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.Nornal
         /// 上次登录保存的信息, 没有为 null
         /// </summary>
         internal LoginInfoCache Cache { get; private set; }
-
-        private bool isGetIdCode = true;
-        /// <summary>
-        /// 可以获取验证码(倒计时结束)
-        /// </summary>
-        public bool IsGetIdCode
-        {
-            get { return isGetIdCode; }
-            set { isGetIdCode = value; OnPropertyChanged("IsGetIdCode"); }
-        }
-
-        private int sendIdCodeTime;
-        /// <summary>
-        /// 验证码倒计时(秒)
-        /// </summary>
-        public int SendIdCodeTime
-        {
-            get { return sendIdCodeTime; }
-            set { sendIdCodeTime = value; OnPropertyChanged("SendIdCodeTime"); }
-        }
-
-        private string currentAreaCode;
-        /// <summary>
-        /// 当前区号
-        /// </summary>
-        public string CurrentAreaCode
-        {
-            get { return currentAreaCode; }
-            set { currentAreaCode = value; OnPropertyChanged("CurrentAreaCode"); }
-        }
-
-        private bool haveSearch;
-        public bool HaveSearch
-        {
-            get { return haveSearch; }
-            set { haveSearch = value; OnPropertyChanged("HaveSearch"); }
-        }
-
-        private ObservableCollection<AreaCode> areaCodeListSource = new ObservableCollection<AreaCode>();
-        /// <summary>
-        /// 区号列表
-        /// </summary>
-        public ObservableCollection<AreaCode> AreaCodeListSource
-        {
-            get { return areaCodeListSource; }
-            set { areaCodeListSource = value; OnPropertyChanged("AreaCodeListSource"); }
-        }
-
-        private ObservableCollection<AreaCode> searchListSource = new ObservableCollection<AreaCode>();
-        /// <summary>
-        /// 区号搜索结果
-        /// </summary>
-        public ObservableCollection<AreaCode> SearchListSource
-        {
-            get { return searchListSource; }
-            set { searchListSource = value; OnPropertyChanged("SearchListSource"); }
-        }
 
         private bool isSavePassword;
         /// <summary>
@@ -291,26 +233,7 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.Nornal
         /// </summary>
         internal string GetIdCode(string mobile, string type)
         {
-            var res = NornalFunc.Instance.GetIdCode(CurrentAreaCode, mobile, type, true);
-            string error = ReplyError(res);
-            if (error != null)
-                return error;
-            SendIdCodeTime = 60;
-            IsGetIdCode = false;
-            return null;
-        }
-
-        /// <summary>
-        /// 倒计时走一秒, 结束时可再次获取验证码
-        /// </summary>
-        internal bool CountDown()
-        {
-            if (SendIdCodeTime-- <= 0)
-            {
-                IsGetIdCode = true;
-                return false;
-            }
-            return true;
+            return SendIdCode(CurrentAreaCode, mobile, type);
         }
 
         internal string Register(string mobile, string code, string password)
@@ -330,25 +253,6 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.Nornal
         {
             string unionId = ServicesManagers.UserDetail != null ? ServicesManagers.UserDetail.unionId : null;
             return ReplyError(NornalFunc.Instance.WeChatBindingMobile(CurrentAreaCode, mobile, code, unionId));
-        }
-        #endregion
-
-        #region 区号
-        internal void GetAreaCodeList()
-        {
-            var res = NornalFunc.Instance.GetAreaCodeList();
-            if (ReplyError(res) == null && res.Body != null)
-                AreaCodeListSource = new ObservableCollection<AreaCode>(res.Body);
-        }
-
-        /// <summary>
-        /// 按区号或地区名检索
-        /// </summary>
-        internal void SearchPeople(string keywords)
-        {
-            string key = keywords.Trim().TrimStart('+');
-            SearchListSource = new ObservableCollection<AreaCode>(AreaCodeListSource.Where(a =>
-                (a.code != null && a.code.Contains(key)) || (a.name != null && a.name.Contains(key))));
         }
         #endregion
     }

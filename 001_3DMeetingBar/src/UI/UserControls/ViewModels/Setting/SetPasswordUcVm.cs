@@ -1,6 +1,3 @@
-using System.Collections.ObjectModel;
-using System.Linq;
-using _3DMeetingBar.Services.Entities.Normal;
 using _3DMeetingBar.Services.Functions;
 using _3DMeetingBar.UI.Common;
 
@@ -9,15 +6,8 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.Setting
     /// <summary>
     /// 设置密码(微信登录用户)视图模型
     /// </summary>
-    internal class SetPasswordUcVm : ViewModelBase
+    internal class SetPasswordUcVm : AreaCodeVmBase
     {
-        private string currentAreaCode = "86";
-        public string CurrentAreaCode
-        {
-            get { return currentAreaCode; }
-            set { currentAreaCode = value; OnPropertyChanged("CurrentAreaCode"); }
-        }
-
         private string mobile;
         public string Mobile
         {
@@ -25,71 +15,12 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.Setting
             set { mobile = value; OnPropertyChanged("Mobile"); }
         }
 
-        private bool isGetIdCode = true;
-        /// <summary>
-        /// 可以获取验证码
-        /// </summary>
-        public bool IsGetIdCode
-        {
-            get { return isGetIdCode; }
-            set { isGetIdCode = value; OnPropertyChanged("IsGetIdCode"); }
-        }
-
-        private int sendIdCodeTime;
-        /// <summary>
-        /// 验证码倒计时(秒)
-        /// </summary>
-        public int SendIdCodeTime
-        {
-            get { return sendIdCodeTime; }
-            set { sendIdCodeTime = value; OnPropertyChanged("SendIdCodeTime"); }
-        }
-
-        public bool HaveSearch { get; set; }
-
-        private ObservableCollection<AreaCode> areaCodeListSource = new ObservableCollection<AreaCode>();
-        public ObservableCollection<AreaCode> AreaCodeListSource
-        {
-            get { return areaCodeListSource; }
-            set { areaCodeListSource = value; OnPropertyChanged("AreaCodeListSource"); }
-        }
-
-        private ObservableCollection<AreaCode> searchListSource = new ObservableCollection<AreaCode>();
-        public ObservableCollection<AreaCode> SearchListSource
-        {
-            get { return searchListSource; }
-            set { searchListSource = value; OnPropertyChanged("SearchListSource"); }
-        }
-
-        /// <summary>
-        /// 获取区号列表
-        /// </summary>
-        public void GetAreaCodeList()
-        {
-            var reply = NornalFunc.Instance.GetAreaCodeList();
-            if (ReplyError(reply) == null && reply.Body != null)
-                AreaCodeListSource = new ObservableCollection<AreaCode>(reply.Body);
-        }
-
-        /// <summary>
-        /// 按区号或地区名搜索
-        /// </summary>
-        public void SearchPeople(string keyWord)
-        {
-            SearchListSource = new ObservableCollection<AreaCode>(AreaCodeListSource.Where(it =>
-                (it.code != null && it.code.Contains(keyWord)) || (it.name != null && it.name.Contains(keyWord))));
-        }
-
         /// <summary>
         /// 获取验证码, 成功后开始 60 秒倒计时
         /// </summary>
         public string GetIdCode(string areaCode, string mobile, string type)
         {
-            string error = ReplyError(NornalFunc.Instance.GetIdCode(areaCode, mobile, type, true));
-            if (error != null) return error;
-            SendIdCodeTime = 60;
-            IsGetIdCode = false;
-            return null;
+            return SendIdCode(areaCode, mobile, type);
         }
 
         /// <summary>
