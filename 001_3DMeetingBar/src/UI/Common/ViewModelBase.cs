@@ -1,6 +1,8 @@
 using _3DMeetingBar.DBHelper;
 using _3DMeetingBar.Services.Entities.Common;
+using System;
 using System.ComponentModel;
+using System.Threading;
 
 namespace _3DMeetingBar.UI.Common
 {
@@ -14,6 +16,17 @@ namespace _3DMeetingBar.UI.Common
         protected void OnPropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// 在界面线程(context, 创建视图模型时的同步上下文)上执行; 没有 context 时(测试)直接执行
+        /// </summary>
+        protected static void RunOnUi(SynchronizationContext context, Action action)
+        {
+            if (context != null && context != SynchronizationContext.Current)
+                context.Send(it => action(), null);
+            else
+                action();
         }
 
         /// <summary>

@@ -101,7 +101,7 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.File
         internal void GetFileListCallBack(object obj)
         {
             var reply = obj as RestRequest<List<MyFileInfo>>;
-            OnUi(() =>
+            RunOnUi(UiContext, () =>
             {
                 string error = ReplyError(reply);
                 if (error != null)
@@ -136,7 +136,7 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.File
         internal void UploadCallBack(object obj)
         {
             var reply = obj as RestRequest<List<UploadInfo>>;
-            OnUi(() =>
+            RunOnUi(UiContext, () =>
             {
                 IsUploading = false;
                 string error = ReplyError(reply);
@@ -200,7 +200,7 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.File
 
         internal void SetProgress(string fileId, long downloadBytes, long totalBytes)
         {
-            OnUi(() =>
+            RunOnUi(UiContext, () =>
             {
                 var item = FileListSource.FirstOrDefault(it => it.FileId == fileId);
                 if (item != null && totalBytes > 0)
@@ -210,7 +210,7 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.File
 
         internal void DownLoadFinish(string fileId, string fileName)
         {
-            OnUi(() =>
+            RunOnUi(UiContext, () =>
             {
                 MyFileHelper.Instance.DownLoadFile(fileId, fileName);
                 var item = FileListSource.FirstOrDefault(it => it.FileId == fileId);
@@ -225,14 +225,6 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.File
         private void ShowMessage(string message)
         {
             MessageEvent?.Invoke(message);
-        }
-
-        private void OnUi(Action action)
-        {
-            if (UiContext == null)
-                action();
-            else
-                UiContext.Post(state => action(), null);
         }
     }
 }

@@ -155,13 +155,5 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.Group
             }
             return null;
         }
-
-        private static void RunOnUi(SynchronizationContext context, Action action)
-        {
-            if (context != null)
-                context.Send(_ => action(), null);
-            else
-                action();
-        }
     }
 }

@@ -254,13 +254,5 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.Group
             ServicesManagers.Logo = null;
             return null;
         }
-
-        private static void RunOnUi(SynchronizationContext context, Action action)
-        {
-            if (context != null)
-                context.Send(_ => action(), null);
-            else
-                action();
-        }
     }
 }

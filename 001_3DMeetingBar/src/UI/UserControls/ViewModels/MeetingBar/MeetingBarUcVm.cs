@@ -123,7 +123,7 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.MeetingBar
         private void ShowMeetingList()
         {
             var list = MeetingHelper.Instance.GetMeetingList<MeetingItem>();
-            RunOnUi(() =>
+            RunOnUi(m_Context, () =>
             {
                 MeetingListSource = new ObservableCollection<MeetingItem>(list);
                 HaveMeeting = MeetingListSource.Count > 0;
@@ -215,14 +215,6 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.MeetingBar
             {
                 MeetingHelper.Instance.ModifyMeetingParticipantName(item.MeetingId, memberId, name);
             }
-        }
-
-        private void RunOnUi(Action action)
-        {
-            if (m_Context != null && m_Context != SynchronizationContext.Current)
-                m_Context.Send(it => action(), null);
-            else
-                action();
         }
     }
 }

@@ -213,13 +213,5 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.PhoneBook
             PhoneBookListSource = new ObservableCollection<PhoneBookItem>(Sort(list));
             HaveFriends = true;
         }
-
-        private static void RunOnUi(SynchronizationContext context, Action action)
-        {
-            if (context != null)
-                context.Send(_ => action(), null);
-            else
-                action();
-        }
     }
 }

@@ -151,7 +151,7 @@ namespace _3DMeetingBar.UI.Windows.ViewModels.MeetingBar
             {
                 MeetingHelper.Instance.ModifyMeetingDetailList(new List<MeetingDetailInfo> { info });
             }
-            RunOnUi(() =>
+            RunOnUi(m_Context, () =>
             {
                 MeetingName = info.name;
                 MeetingStartTime = info.startTime;
@@ -297,7 +297,7 @@ namespace _3DMeetingBar.UI.Windows.ViewModels.MeetingBar
                 var row = ParticipantsListSource?.FirstOrDefault(it => it.MemberId == memberId);
                 if (row != null)
                 {
-                    RunOnUi(() => ParticipantsListSource.Remove(row));
+                    RunOnUi(m_Context, () => ParticipantsListSource.Remove(row));
                 }
             }
             return error;
@@ -315,7 +315,7 @@ namespace _3DMeetingBar.UI.Windows.ViewModels.MeetingBar
             if (error == null)
             {
                 MeetingHelper.Instance.ModifyMeetingParticipantList(MeetingId, newIds);
-                RunOnUi(() => LoadParticipants());
+                RunOnUi(m_Context, () => LoadParticipants());
                 // 服务器的人员(含通讯录以外的人)
                 MeetingBarFunc.Instance.GetMeetingDetail(MeetingId, GetMeetingDetailCallBack);
             }
@@ -408,7 +408,7 @@ namespace _3DMeetingBar.UI.Windows.ViewModels.MeetingBar
             var row = FileListSource?.FirstOrDefault(it => it.FileId == fileId);
             if (row != null)
             {
-                RunOnUi(() =>
+                RunOnUi(m_Context, () =>
                 {
                     row.IsDownLoad = true;
                     row.SaveWay = fileName;
@@ -423,7 +423,7 @@ namespace _3DMeetingBar.UI.Windows.ViewModels.MeetingBar
             if (row != null && totalBytes > 0)
             {
                 var text = (downloadBytes * 100 / totalBytes) + "%";
-                RunOnUi(() => row.Progress = text);
+                RunOnUi(m_Context, () => row.Progress = text);
             }
         }
 
@@ -460,13 +460,5 @@ namespace _3DMeetingBar.UI.Windows.ViewModels.MeetingBar
         }
 
         #endregion
-
-        private void RunOnUi(Action action)
-        {
-            if (m_Context != null && m_Context != SynchronizationContext.Current)
-                m_Context.Send(it => action(), null);
-            else
-                action();
-        }
     }
 }
