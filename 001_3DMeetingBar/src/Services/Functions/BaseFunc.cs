@@ -401,7 +401,8 @@ namespace _3DMeetingBar.Services.Functions
                             RestRequest<T> result = JsonConvert.DeserializeObject<RestRequest<T>>(ar.Content);
                             callBack.Invoke(result);
                         }
-
+                        else
+                            callBack.Invoke(null);
                     });
                 }
                 catch (Exception ex)

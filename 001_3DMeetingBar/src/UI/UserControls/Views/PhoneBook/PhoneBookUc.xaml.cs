@@ -35,9 +35,9 @@ namespace _3DMeetingBar.UI.UserControls.Views.PhoneBook
         internal PhoneBookUcVm Vm { get; set; }
         public PhoneBookUc() {
             InitializeComponent();
-            // The view model receives loadingUc.Stop as a callback so it can hide the spinner when
-            // it finishes loading.
-            this.Vm = new PhoneBookUcVm(this.loadingUc.Stop);
+            // The view model calls this back when it finishes loading: the spinner is hidden and
+            // the card of the current contact is shown.
+            this.Vm = new PhoneBookUcVm(() => { this.loadingUc.Stop(); ListView_Loaded(null, null); });
             this.DataContext = this.Vm;
             this.ContentScrollViewer.AddHandler(MouseWheelEvent, new MouseWheelEventHandler(List_MouseWheel), true);
             this.SearchScrollViewer.AddHandler(MouseWheelEvent, new MouseWheelEventHandler(List_MouseWheel), true);
