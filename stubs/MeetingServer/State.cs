@@ -117,7 +117,7 @@ class Store
         Accounts[a.Id] = a;
         // Seed data: every new account owns a free 5-seat room and a 20-seat room valid for a year.
         foreach (var r in new[] {
-            new Room { Name = "体验会议室", Scale = "5", Type = "1", LossDate = "" },
+            new Room { Name = "体验会议室", Scale = "5", Type = "1", LossDate = DateTime.Now.AddYears(100).ToString(Fmt) },
             new Room { Name = "我的会议室", Scale = "20", Type = "0", LossDate = DateTime.Now.AddYears(1).ToString(Fmt) } })
         {
             r.Id = NewId(); r.OwnerId = a.Id; Rooms[r.Id] = r;

@@ -122,6 +122,25 @@ namespace _3DMeetingBar.Tests
         }
 
         [Fact]
+        public void NewWeChatUserSignsInWithoutAMobileAndBindsOne()
+        {
+            Server.Ensure();
+            Assert.Null(new LoginUcVm().WeChatLogin());
+            Assert.False(ServicesManagers.IsPasswordLogin);
+            Assert.Equal("0", ServicesManagers.loginInfo.bindMobile);
+            new MainWindowVm().GetUserInfoById(); // after sign-in: the profile carries the unionId
+
+            string mobile = Server.NewMobile();
+            var bind = new LoginUcVm();
+            Assert.Null(bind.GetIdCode(mobile, CodeType.BINDING_MOBILE));
+            Assert.Null(bind.WeChatBindingMobile(mobile, Server.SentCode(mobile, CodeType.BINDING_MOBILE)));
+
+            Assert.Null(new LoginUcVm().WeChatLogin());
+            Assert.Equal(mobile, ServicesManagers.loginInfo.mobile);
+            Assert.Equal("1", ServicesManagers.loginInfo.bindMobile);
+        }
+
+        [Fact]
         public void SignInOfASecondAccountAfterLogOutLeavesNothingOfTheFirst()
         {
             string first = Server.SignedIn(Pwd), second = Server.SignedIn(Pwd);

@@ -7,14 +7,17 @@ using System.IO;
 namespace _3DMeetingBar.DBHelper
 {
     /// <summary>
-    /// All database access shares one static connection and one static transaction field, so calls
-    /// are not meant to overlap.
+    /// All database access shares one static connection and one static transaction field, so each
+    /// call takes a lock and calls do not overlap.
     /// </summary>
     public sealed class SqliteHelper
     {
         private static string DbPath;
         public static SQLiteConnection connection;
         private static SQLiteTransaction tran;
+        // The view models' replies come on worker threads: each call holds this lock, so calls
+        // on the shared connection and transaction never overlap.
+        private static readonly object Gate = new object();
         static SqliteHelper()
         {
             DbPath = AppDomain.CurrentDomain.BaseDirectory;
@@ -103,21 +106,24 @@ namespace _3DMeetingBar.DBHelper
         /// </summary>
         public static int ExecuteNonQuery(string commandText, params SQLiteParameter[] paramList)
         {
-            Open(connection);
-            using (SQLiteCommand command = CreateCommand(commandText, CommandType.Text, connection, paramList))
+            lock (Gate)
             {
-                int result = 0;
-                try
+                Open(connection);
+                using (SQLiteCommand command = CreateCommand(commandText, CommandType.Text, connection, paramList))
                 {
-                    // Failures are swallowed and reported as 0 rows affected.
-                    result = command.ExecuteNonQuery();
-                }
-                catch (Exception ex)
-                {
-                    Console.WriteLine(ex.Message);
+                    int result = 0;
+                    try
+                    {
+                        // Failures are swallowed and reported as 0 rows affected.
+                        result = command.ExecuteNonQuery();
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine(ex.Message);
+                        return result;
+                    }
                     return result;
                 }
-                return result;
             }
         }
 
@@ -126,14 +132,17 @@ namespace _3DMeetingBar.DBHelper
         /// </summary>
         public static DataSet ExecuteDataSet(string commandText, params SQLiteParameter[] paramList)
         {
-            Open(connection);
-            using (SQLiteCommand command = CreateCommand(commandText, CommandType.Text, connection, paramList))
+            lock (Gate)
             {
-                SQLiteDataAdapter adapter = new SQLiteDataAdapter(command);
-                DataSet ds = new DataSet();
-                adapter.Fill(ds);
-                return ds;
+                Open(connection);
+                using (SQLiteCommand command = CreateCommand(commandText, CommandType.Text, connection, paramList))
+                {
+                    SQLiteDataAdapter adapter = new SQLiteDataAdapter(command);
+                    DataSet ds = new DataSet();
+                    adapter.Fill(ds);
+                    return ds;
 
+                }
             }
         }
         /// <summary>
@@ -176,14 +185,17 @@ namespace _3DMeetingBar.DBHelper
         /// </summary>       
         public static object ExecuteScalar(string commandText, params SQLiteParameter[] paramList)
         {
-            Open(connection);
-            using (SQLiteCommand command = CreateCommand(commandText, CommandType.Text, connection, paramList))
+            lock (Gate)
             {
+                Open(connection);
+                using (SQLiteCommand command = CreateCommand(commandText, CommandType.Text, connection, paramList))
+                {
 
-                object result = command.ExecuteScalar();
-                return result;
+                    object result = command.ExecuteScalar();
+                    return result;
+                }
+
             }
-
         }
 
 
@@ -192,44 +204,47 @@ namespace _3DMeetingBar.DBHelper
         /// </summary>
         public static bool ExecuteNonQueryBatch(List<KeyValuePair<string, List<SQLiteParameter>>> list)
         {
-            // Statements run inside one transaction: either all commit or none do.
-            Open(connection, true);
-            using (SQLiteCommand command = new SQLiteCommand(connection))
+            lock (Gate)
             {
-                try
+                // Statements run inside one transaction: either all commit or none do.
+                Open(connection, true);
+                using (SQLiteCommand command = new SQLiteCommand(connection))
                 {
-                    foreach (KeyValuePair<string, List<SQLiteParameter>> kvp in list)
+                    try
                     {
-                        command.CommandText = kvp.Key;
-                        // Parameters are added without clearing earlier ones, so each statement
-                        // also carries the previous statements' parameters; matching relies on
-                        // names.
-                        if (kvp.Value != null) { command.Parameters.AddRange(kvp.Value.ToArray()); }
-                        command.ExecuteNonQuery();
+                        foreach (KeyValuePair<string, List<SQLiteParameter>> kvp in list)
+                        {
+                            command.CommandText = kvp.Key;
+                            // Parameters are added without clearing earlier ones, so each statement
+                            // also carries the previous statements' parameters; matching relies on
+                            // names.
+                            if (kvp.Value != null) { command.Parameters.AddRange(kvp.Value.ToArray()); }
+                            command.ExecuteNonQuery();
+                        }
+                        if (list != null && list.Count > 0)
+                        {
+                            tran.Commit();
+                            return true;
+                        }
+                        else
+                        {
+                            // An empty or null list rolls back and reports false; a null list would
+                            // already throw on the foreach and fall into the catch.
+                            tran.Rollback();
+                            return false;
+                        }
                     }
-                    if (list != null && list.Count > 0)
+                    catch (Exception ex)
                     {
-                        tran.Commit();
-                        return true;
-                    }
-                    else
-                    {
-                        // An empty or null list rolls back and reports false; a null list would
-                        // already throw on the foreach and fall into the catch.
-                        tran.Rollback();
+                        // On an exception no explicit rollback is issued; disposing the transaction
+                        // below discards the uncommitted work.
+                        Console.WriteLine(ex.Message);
                         return false;
                     }
-                }
-                catch (Exception ex)
-                {
-                    // On an exception no explicit rollback is issued; disposing the transaction
-                    // below discards the uncommitted work.
-                    Console.WriteLine(ex.Message);
-                    return false;
-                }
-                finally
-                {
-                    tran.Dispose();
+                    finally
+                    {
+                        tran.Dispose();
+                    }
                 }
             }
         }

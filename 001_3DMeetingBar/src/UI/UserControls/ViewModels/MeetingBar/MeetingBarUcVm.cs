@@ -84,7 +84,8 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.MeetingBar
         private void GetMeetingListCallBack(object obj)
         {
             var reply = obj as RestRequest<List<MeetingListInfo>>;
-            if (reply != null && reply.Head != null && reply.Head.Code == 200 && reply.Body != null)
+            // ReplyError also leads an expired session back to sign-in.
+            if (ReplyError(reply) == null && reply.Body != null)
             {
                 SyncMeetingList(reply.Body);
             }

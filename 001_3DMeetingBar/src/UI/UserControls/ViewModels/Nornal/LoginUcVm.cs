@@ -189,6 +189,22 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.Nornal
         }
         #endregion
 
+        #region 微信登录
+        /// <summary>
+        /// 微信授权后登录; 新的微信用户之后绑定手机
+        /// </summary>
+        internal string WeChatLogin()
+        {
+            var user = WeChatAuth.WeChatAuthorizer.Authorize();
+            var res = NornalFunc.Instance.WeChatLogin(user.UnionId, user.NickName, user.HeadImgUrl);
+            string error = ReplyError(res);
+            if (error != null)
+                return error;
+            SetLogin(res.Body, false);
+            return null;
+        }
+        #endregion
+
         #region 扫码登录
         /// <summary>
         /// 新的二维码会话

@@ -127,7 +127,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
                     // when this is clicked more than once.
                     CreateMeetingWindow.Instance.CreateSuccessEvent -= MeetingBarUc.Instance.CreateSuccessFunc;
                     CreateMeetingWindow.Instance.CreateSuccessEvent += MeetingBarUc.Instance.CreateSuccessFunc;
-                    CreateMeetingWindow.Instance.Show();
+                    CreateMeetingWindow.Instance.ShowDialog();
                     CreateMeetingWindow.Instance.Activate();
                 }
             }
@@ -141,7 +141,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
                 {
                     CreateMeetingWindow.Instance.CreateSuccessEvent -= MeetingBarUc.Instance.CreateSuccessFunc;
                     CreateMeetingWindow.Instance.CreateSuccessEvent += MeetingBarUc.Instance.CreateSuccessFunc;
-                    CreateMeetingWindow.Instance.Show();
+                    CreateMeetingWindow.Instance.ShowDialog();
                     CreateMeetingWindow.Instance.Activate();
                 }
                 }

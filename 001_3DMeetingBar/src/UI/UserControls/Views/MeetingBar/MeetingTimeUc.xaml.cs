@@ -81,7 +81,10 @@ namespace _3DMeetingBar.UI.UserControls.Views.MeetingBar
         internal bool Init(DateTime dt)
         {
             // The blackout ranges cover yesterday and earlier, and the days from thirty days ahead
-            // onward. Each call adds the ranges again.
+            // onward. They are made anew each call: a day may have passed since the last one, and a
+            // range may not cover the date still selected.
+            DateCalendar.SelectedDate = null;
+            DateCalendar.BlackoutDates.Clear();
             DateCalendar.BlackoutDates.Add(new CalendarDateRange(DateTime.MinValue, DateTime.Now.AddDays(-1)));
             DateCalendar.BlackoutDates.Add(new CalendarDateRange(DateTime.Now.AddDays(30), DateTime.MaxValue));
             // Only the weekday is compared, so a date exactly seven days away also takes this

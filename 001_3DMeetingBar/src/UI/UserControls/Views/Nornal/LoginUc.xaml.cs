@@ -259,6 +259,17 @@ namespace _3DMeetingBar.UI.UserControls.Views.Nornal
         }
         #endregion
 
+        #region 微信登录
+        private void WeChatButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            string re = Vm.WeChatLogin();
+            if (re == null)
+                LoginSuccess();
+            else
+                MessageBox.Show(re, "提示");
+        }
+        #endregion
+
         #region 扫码登录
         private void QrCodeButton_OnClick(object sender, RoutedEventArgs e)
         {

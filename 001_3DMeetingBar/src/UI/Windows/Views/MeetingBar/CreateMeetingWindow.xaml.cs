@@ -348,6 +348,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             MeetingNameTextBox.Text = ServicesManagers.loginInfo.name + "的会议";
             Vm.request.startTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             Vm.IsOpen = meetingType;
+            OpenCheckBox.IsChecked = !meetingType;
             Vm.IsRecord = true;
             string ret = Vm.GetMeetingRoom();
             // Only this exact message cancels opening. Any other failure still shows the dialog,
@@ -409,6 +410,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             MeetingNameTextBox.Text = ServicesManagers.loginInfo.name + "的会议";
             Vm.request.startTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             Vm.IsOpen = meetingType;
+            OpenCheckBox.IsChecked = !meetingType;
             Vm.IsRecord = true;
             // Here the result of GetMeetingRoom is ignored, so this overload always returns true.
             Vm.GetMeetingRoom();

@@ -312,6 +312,8 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             if (MeetingNotificationWindow.Instance.Init(Vm.MeetingId, Vm.MeetingName, Vm.Creator, Vm.MeetingStartTime, false))
             {
                 MeetingNotificationWindow.Instance.Owner = MainWindow.Instance;
+                // It may still be open, modeless, from creating the meeting.
+                MeetingNotificationWindow.Instance.Hide();
                 MeetingNotificationWindow.Instance.ShowDialog();
             }
         }

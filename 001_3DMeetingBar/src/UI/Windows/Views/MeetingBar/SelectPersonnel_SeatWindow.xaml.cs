@@ -105,6 +105,13 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             // The RadioButton's Tag is bound to the row's id, so this is the same key the click
             // handler passes to Selected.
             var id = ((RadioButton)sender).Tag.ToString();
+            // The same refusal as a click on the row: a person already seated is not chosen again.
+            if (ServicesManagers.LstParticipantIds.Contains(id))
+            {
+                ((RadioButton)sender).SetCurrentValue(RadioButton.IsCheckedProperty, false);
+                MessageBox.Show("该人员已安排座位！", "提示");
+                return;
+            }
 
             Vm.Selected(id, true);
         }
