@@ -108,7 +108,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
                    MeetingBar.MeetingBarUc.Instance.CreateSuccessFunc;
                 CreateMeetingWindow.Instance.CreateSuccessEvent +=
                     MeetingBar.MeetingBarUc.Instance.CreateSuccessFunc;
-                CreateMeetingWindow.Instance.Show();
+                CreateMeetingWindow.Instance.ShowDialog();
                 CreateMeetingWindow.Instance.Activate();
 
             }
