@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Cache;
+using QRCoder;
 
 namespace _3DMeetingBar.Utilities
 {
@@ -31,6 +32,16 @@ namespace _3DMeetingBar.Utilities
             catch (Exception)
             {
             }
+        }
+
+        /// <summary>
+        /// 文字(地址)的二维码图片(PNG)
+        /// </summary>
+        public static byte[] QrCodePng(string text)
+        {
+            using (var generator = new QRCodeGenerator())
+            using (var data = generator.CreateQrCode(text, QRCodeGenerator.ECCLevel.Q))
+                return new PngByteQRCode(data).GetGraphic(8);
         }
     }
 }

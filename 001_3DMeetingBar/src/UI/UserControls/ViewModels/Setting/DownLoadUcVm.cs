@@ -1,6 +1,6 @@
 using _3DMeetingBar.Services.Functions;
 using _3DMeetingBar.UI.Common;
-using QRCoder;
+using _3DMeetingBar.Utilities;
 
 namespace _3DMeetingBar.UI.UserControls.ViewModels.Setting
 {
@@ -38,11 +38,7 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.Setting
             string error = ReplyError(reply);
             if (error != null) return error;
             MeetingLink = reply.Body.webServerUri;
-            using (var generator = new QRCodeGenerator())
-            using (var data = generator.CreateQrCode(MeetingLink, QRCodeGenerator.ECCLevel.Q))
-            {
-                QrCodeImage = new PngByteQRCode(data).GetGraphic(8);
-            }
+            QrCodeImage = ImageUtility.QrCodePng(MeetingLink);
             return null;
         }
     }

@@ -62,7 +62,10 @@ namespace _3DMeetingBar.UI.UserControls.Views.MeetingBar
         /// </summary>
         private void CreateMeetingButton_OnClick(object sender, RoutedEventArgs e)
         {
-            if (CreateMeetingWindow.Instance.Init(true))
+            var typeWindow = new MeetingTypeWindow { Owner = MainWindow.Instance };
+            if (typeWindow.ShowDialog() != true)
+                return;
+            if (CreateMeetingWindow.Instance.Init(typeWindow.MeetingType == true))
             {
                 // The dialog window is a shared instance reused across opens, so detach first to
                 // avoid stacking callbacks.
@@ -138,12 +141,14 @@ namespace _3DMeetingBar.UI.UserControls.Views.MeetingBar
             if (type == "MeetingBar") //类型是会议
             {
                 // The list is loaded only on the first switch to this menu; later switches reuse
-                // the loaded data.
+                // the loaded data and restart the status polling stopped on leaving.
                 if (!Vm.Flag_First)
                 {
                     Init(true);
                     Vm.Flag_First = true;
                 }
+                else
+                    MeetingStatusTimer.Start();
                 MainWindow.Instance.ContentDockPanel.Children.Add(Instance);
             }
             else //其他

@@ -87,26 +87,16 @@ namespace _3DMeetingBar.UI.UserControls.Views.MeetingBar
             DateCalendar.BlackoutDates.Clear();
             DateCalendar.BlackoutDates.Add(new CalendarDateRange(DateTime.MinValue, DateTime.Now.AddDays(-1)));
             DateCalendar.BlackoutDates.Add(new CalendarDateRange(DateTime.Now.AddDays(30), DateTime.MaxValue));
-            // Only the weekday is compared, so a date exactly seven days away also takes this
-            // branch.
-            if (dt.DayOfWeek == DateTime.Now.DayOfWeek) 
-            {
-                // The index is the minute of the day, which assumes one list entry per minute
-                // starting at 00:00. For example, 14:30 gives 14*60+30 = 870.
-                int idx = dt.Hour * 60 + dt.Minute;
-                TimeListView.SelectedIndex = idx;
-                TimeListView.ScrollIntoView(Vm.TimeListSource[idx]);
-                // A time already in the past is raised to now.
-                if (DateTime.Now.CompareTo(dt) > 0)
-                    dt = DateTime.Now;
-                DateCalendar.SelectedDate = dt;
-            }
-            else
-            {
-                // Otherwise the picker defaults to the next day at the first entry, 00:00.
-                TimeListView.SelectedIndex = 0;
-                DateCalendar.SelectedDate = dt.AddDays(1);
-            }
+            // The date and time already chosen are selected again.
+            // The index is the minute of the day, which assumes one list entry per minute
+            // starting at 00:00. For example, 14:30 gives 14*60+30 = 870.
+            int idx = dt.Hour * 60 + dt.Minute;
+            TimeListView.SelectedIndex = idx;
+            TimeListView.ScrollIntoView(Vm.TimeListSource[idx]);
+            // A time already in the past is raised to now.
+            if (DateTime.Now.CompareTo(dt) > 0)
+                dt = DateTime.Now;
+            DateCalendar.SelectedDate = dt;
             // Enables or disables minutes for the date that ends up selected.
             TimePlace(DateCalendar.SelectedDate.Value);
             return true;

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using _3DMeetingBar.Services.Functions;
 using _3DMeetingBar.UI.Common;
+using _3DMeetingBar.Utilities;
 
 namespace _3DMeetingBar.UI.Windows.ViewModels.MeetingBar
 {
@@ -18,6 +19,16 @@ namespace _3DMeetingBar.UI.Windows.ViewModels.MeetingBar
         {
             get { return link; }
             set { link = value; OnPropertyChanged("Link"); }
+        }
+
+        private byte[] qrCodeImage;
+        /// <summary>
+        /// 会议链接的二维码(PNG)
+        /// </summary>
+        public byte[] QrCodeImage
+        {
+            get { return qrCodeImage; }
+            set { qrCodeImage = value; OnPropertyChanged("QrCodeImage"); }
         }
 
         private bool isCreate;
@@ -52,7 +63,7 @@ namespace _3DMeetingBar.UI.Windows.ViewModels.MeetingBar
         }
 
         /// <summary>
-        /// 会议链接 = H5 服务器地址 + 会议ID; null 表示成功
+        /// 会议链接 = H5 服务器地址 + 会议ID, 及其二维码; null 表示成功
         /// </summary>
         internal string GetMeetingLink(string meetingId)
         {
@@ -61,6 +72,7 @@ namespace _3DMeetingBar.UI.Windows.ViewModels.MeetingBar
             if (error == null)
             {
                 Link = (reply.Body == null ? "" : reply.Body.webServerUri) + meetingId;
+                QrCodeImage = ImageUtility.QrCodePng(Link);
             }
             return error;
         }

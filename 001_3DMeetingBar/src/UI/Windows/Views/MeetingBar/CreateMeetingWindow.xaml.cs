@@ -288,7 +288,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                 if (checkResult != null)
                 {
                     //发起会议异常
-                    MessageBoxCustom.Show(checkResult, "提示");
+                    MessageBoxCustom.Show(string.Format("添加人数超过当前{0}人会议室规模，请重新选择", roomitem.Type == "0" ? roomitem.Scale : "5"), "提示");
                     return;
                 }
 
