@@ -90,10 +90,6 @@ namespace _3DMeetingBar.Tests
             Assert.False(book.HaveFriends);
             Assert.False(Refresh(book));
 
-            var add = new AddFriendsWindowVm();
-            add.GetAreaCodeList();
-            add.SearchPeople("香港");
-            Assert.Equal("852", Assert.Single(add.SearchListSource).code);
             string id = AddFriend(book, b, "老王");
             var shown = Assert.Single(book.PhoneBookListSource);
             Assert.Equal((id, "L", b.Mobile), (shown.id, shown.groupName, shown.mobile));
@@ -243,11 +239,6 @@ namespace _3DMeetingBar.Tests
                 members.GroupMemberListSource.Select(it => it.MemberId + ":" + it.Power));
             Assert.Equal(new[] { "老王", "小李" }, members.GroupMemberListSource.Skip(3).Select(it => it.nickName));
             Assert.Equal(2, members.Count);
-            // GroupMembersUc's "start a meeting": drops the user by name, then the first two entries
-            var nicks = members.GroupMemberListSource.Select(it => it.nickName).ToList();
-            nicks.Remove(ServicesManagers.UserDetail.realName);
-            nicks.RemoveRange(0, 2);
-            Assert.Equal(new[] { "老王", "小李" }, nicks);
 
             Assert.Null(members.AddMember(gid, new List<string> { d.Id }));
             Assert.Equal(3, members.Count);

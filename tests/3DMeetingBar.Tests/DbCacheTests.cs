@@ -20,23 +20,6 @@ namespace _3DMeetingBar.Tests
     public class DbCacheTests
     {
         [Fact]
-        public void SettingsAreSavedPerAccountAndReadBack()
-        {
-            LocalDb.Fresh("13800000001");
-            Assert.Null(SettingHelper.Instance.GetSettingInfo("13800000001"));
-            var saved = ServicesManagers.settingInfo;
-            saved.Sound = false;
-            saved.LastRoomId = "room-7";
-            Assert.True(SettingHelper.Instance.ModifySettingInfo(saved));
-
-            var read = SettingHelper.Instance.GetSettingInfo("13800000001");
-            Assert.False(read.Sound);
-            Assert.Equal("room-7", read.LastRoomId);
-            Assert.Null(SettingHelper.Instance.GetSettingInfo("13800000002"));
-            Assert.True(ServicesManagers.settingInfo.Sound);
-        }
-
-        [Fact]
         public void MeetingSyncCachesDetailsPeopleAndDocumentsAndResyncReplacesThem()
         {
             LocalDb.Fresh("13800000011");

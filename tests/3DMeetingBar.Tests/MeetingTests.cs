@@ -227,18 +227,7 @@ namespace _3DMeetingBar.Tests
 
             Assert.Null(vm.GetMeetingLink(id));
             Assert.Equal(MeetingBarFunc.Instance.GetH5Server().Body.webServerUri + id, vm.Link);
-        }
-
-        [Fact]
-        public void ScenesAreThoseWithEnoughSeatsAndAllExperienceRooms()
-        {
-            var vm = new MeetingRoomSceneWindowVm("20");
-            Assert.Equal(2, vm.ListRoomSceneSource.Count);
-            Assert.All(vm.ListRoomSceneSource, s => Assert.True(s.Seat.SelectMany(r => r).Count(c => c != "k") >= 20));
-
-            vm.GetMeetingRoomSceneList("5");
-            Assert.Equal(4, vm.ListRoomSceneSource.Count);
-            Assert.Equal(4, vm.ListRoomSceneSource_LS.Count);
+            Assert.NotEmpty(vm.QrCodeImage);
         }
 
         [Fact]

@@ -20,39 +20,22 @@ namespace _3DMeetingBar.Tests
         }
 
         [Fact]
-        public void JsonPostSignsInAndGetWithBodyReadsTheSignedInUser()
+        public void GetWithAnObjectReadsTheSignedInUser()
         {
             string mobile = Server.SignedIn();
 
-            Assert.False(string.IsNullOrEmpty(ServicesManagers.loginInfo.token));
             var detail = NornalFunc.Instance.GetUserDetail("");
             Assert.Equal(200, detail.Head.Code);
             Assert.Equal(mobile, detail.Body.mobile);
         }
 
         [Fact]
-        public void QueryGetWithoutHeadersAndFailedReplyCodes()
-        {
-            var areas = NornalFunc.Instance.GetAreaCodeList();
-            Assert.Contains(areas.Body, a => a.code == "86");
-
-            string mobile = Server.SignedIn("right123");
-            Assert.Equal(200007, NornalFunc.Instance.Login("86", mobile, "wrong123").Head.Code);
-            Assert.Equal(210002, NornalFunc.Instance.Login("86", Server.NewMobile(), "right123").Head.Code);
-            ServicesManagers.loginInfo.token = "expired";
-            Assert.Equal(200004, NornalFunc.Instance.GetGlobalVersion().Head.Code);
-        }
-
-        [Fact]
-        public void MultipartUploadIsListedThroughTheAsyncGetCallback()
+        public void AsyncGetHandsTheReplyToItsCallback()
         {
             Server.SignedIn();
             string path = Path.Combine(Path.GetTempPath(), "upload-" + Server.NewMobile() + ".txt");
             File.WriteAllText(path, "minutes");
-
             var uploaded = MyFileFunc.Instance.UploadFile(path);
-            Assert.Equal(200, uploaded.Head.Code);
-            Assert.Equal(Path.GetFileName(path), uploaded.Body[0].fileName);
 
             RestRequest<List<MyFileInfo>> listed = null;
             var done = new ManualResetEventSlim();

@@ -1,4 +1,3 @@
-using System;
 using System.Data.SQLite;
 
 namespace _3DMeetingBar.DBHelper
@@ -8,11 +7,20 @@ namespace _3DMeetingBar.DBHelper
     /// </summary>
     public sealed class DataAccess
     {
-        private static readonly Lazy<DataAccess> instance = new Lazy<DataAccess>(() => new DataAccess());
-
+        private static DataAccess m_Instance;
+        /// <summary>
+        /// 实例对象
+        /// </summary>
         public static DataAccess Instance
         {
-            get { return instance.Value; }
+            get
+            {
+                if (m_Instance == null)
+                {
+                    m_Instance = new DataAccess();
+                }
+                return m_Instance;
+            }
         }
 
         private static readonly string[] Tables =

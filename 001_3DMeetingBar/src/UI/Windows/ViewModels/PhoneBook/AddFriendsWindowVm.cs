@@ -1,9 +1,5 @@
-using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Linq;
 using _3DMeetingBar.DBHelper;
-using _3DMeetingBar.Services.Entities.Normal;
 using _3DMeetingBar.Services.Entities.PhoneBook;
 using _3DMeetingBar.Services.Functions;
 using _3DMeetingBar.UI.Common;
@@ -13,64 +9,8 @@ namespace _3DMeetingBar.UI.Windows.ViewModels.PhoneBook
     /// <summary>
     /// 按手机号添加好友
     /// </summary>
-    internal class AddFriendsWindowVm : ViewModelBase
+    internal class AddFriendsWindowVm : AreaCodeVmBase
     {
-        public AddFriendsWindowVm()
-        {
-            CurrentAreaCode = "86";
-            AreaCodeList = new ObservableCollection<AreaCode>();
-            SearchListSource = new ObservableCollection<AreaCode>();
-        }
-
-        private string _CurrentAreaCode;
-        public string CurrentAreaCode
-        {
-            get { return _CurrentAreaCode; }
-            set { _CurrentAreaCode = value; OnPropertyChanged("CurrentAreaCode"); }
-        }
-
-        private bool _HaveSearch;
-        public bool HaveSearch
-        {
-            get { return _HaveSearch; }
-            set { _HaveSearch = value; OnPropertyChanged("HaveSearch"); }
-        }
-
-        private ObservableCollection<AreaCode> _AreaCodeList;
-        public ObservableCollection<AreaCode> AreaCodeList
-        {
-            get { return _AreaCodeList; }
-            set { _AreaCodeList = value; OnPropertyChanged("AreaCodeList"); }
-        }
-
-        private ObservableCollection<AreaCode> _SearchListSource;
-        public ObservableCollection<AreaCode> SearchListSource
-        {
-            get { return _SearchListSource; }
-            set { _SearchListSource = value; OnPropertyChanged("SearchListSource"); }
-        }
-
-        /// <summary>
-        /// 取区号列表
-        /// </summary>
-        internal void GetAreaCodeList()
-        {
-            var reply = NornalFunc.Instance.GetAreaCodeList();
-            if (ReplyError(reply) == null && reply.Body != null)
-                AreaCodeList = new ObservableCollection<AreaCode>(reply.Body);
-        }
-
-        /// <summary>
-        /// 按区号或地区名查找
-        /// </summary>
-        internal void SearchPeople(string keyWord)
-        {
-            string key = (keyWord ?? "").Trim();
-            SearchListSource = new ObservableCollection<AreaCode>(AreaCodeList.Where(it =>
-                (it.code != null && it.code.Contains(key)) ||
-                (it.name != null && it.name.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0)));
-        }
-
         /// <summary>
         /// 加入通讯录并写入缓存; userId 为新好友的 id
         /// </summary>
