@@ -51,7 +51,7 @@ class Store
     public readonly Dictionary<string, Group> Groups = new();
     public readonly Dictionary<string, Company> Companies = new();
     public readonly Dictionary<string, StoredFile> Files = new();
-    public readonly HashSet<string> QrSessions = new();
+    public readonly Dictionary<string, Account> QrSessions = new(); // QR session -> the account that confirmed it
     public readonly List<Scene> Scenes = new();
     public readonly string FileDir = Path.Combine(Path.GetTempPath(), "MeetingServer-" + Environment.ProcessId);
     int next = 1000;

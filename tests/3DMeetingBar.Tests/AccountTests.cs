@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net.Http;
 using System.Threading;
 using _3DMeetingBar.DBHelper;
 using _3DMeetingBar.Services;
@@ -135,9 +136,30 @@ namespace _3DMeetingBar.Tests
             Assert.Null(bind.GetIdCode(mobile, CodeType.BINDING_MOBILE));
             Assert.Null(bind.WeChatBindingMobile(mobile, Server.SentCode(mobile, CodeType.BINDING_MOBILE)));
 
-            Assert.Null(new LoginUcVm().WeChatLogin());
+            // BindPhoneWindow keeps the token it holds: the next call is made with it
+            var me = NornalFunc.Instance.GetUserDetail("");
+            Assert.Equal(200, me.Head.Code);
+            Assert.Equal(mobile, me.Body.mobile);
+        }
+
+        [Fact]
+        public void SignsInByAQrCodeThatTheAccountConfirms()
+        {
+            string mobile = Server.SignedIn(Pwd);
+            ServicesManagers.loginInfo = null;
+            var login = new LoginUcVm(); // QrCodeButton_OnClick, then QrCodeTimer_Tick
+            Assert.Null(login.GetLoginQrCode());
+            Assert.NotNull(login.QrCodeImage);
+            Assert.False(login.IsQrCodeScanned());
+            Assert.Null(ServicesManagers.loginInfo);
+
+            // the phone app, signed in as that account, confirms at the address the QR code shows
+            using (var http = new HttpClient())
+                http.PostAsync(login.QrCodeText + "?mobile=" + mobile + "&password=" + Pwd, null).Wait();
+            Assert.True(login.IsQrCodeScanned());
+            Assert.Null(login.LoginByQrCode());
             Assert.Equal(mobile, ServicesManagers.loginInfo.mobile);
-            Assert.Equal("1", ServicesManagers.loginInfo.bindMobile);
+            Assert.False(ServicesManagers.IsPasswordLogin);
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using _3DMeetingBar.Services;
 using _3DMeetingBar.Services.Entities.Normal;
 using _3DMeetingBar.Services.Functions;
 using _3DMeetingBar.UI.Common;
+using _3DMeetingBar.Utilities;
 
 namespace _3DMeetingBar.UI.UserControls.ViewModels.Nornal
 {
@@ -73,14 +74,19 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.Nornal
             }
         }
 
-        private string qrCodeText;
         /// <summary>
         /// 二维码内容
         /// </summary>
-        public string QrCodeText
+        internal string QrCodeText { get; private set; }
+
+        private byte[] qrCodeImage;
+        /// <summary>
+        /// 二维码图片(PNG)
+        /// </summary>
+        public byte[] QrCodeImage
         {
-            get { return qrCodeText; }
-            set { qrCodeText = value; OnPropertyChanged("QrCodeText"); }
+            get { return qrCodeImage; }
+            set { qrCodeImage = value; OnPropertyChanged("QrCodeImage"); }
         }
 
         /// <summary>
@@ -217,6 +223,7 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.Nornal
             if (error != null)
                 return error;
             QrCodeText = res.Body;
+            QrCodeImage = ImageUtility.QrCodePng(QrCodeText);
             return null;
         }
 
