@@ -1,6 +1,8 @@
 // Stand-in for the AForge.NET camera libraries (AForge.Video, AForge.Video.DirectShow,
-// AForge.Controls), which cannot be had here. The device list finds no camera, so no video
-// source ever delivers a frame.
+// AForge.Controls), which cannot be had here. The device list offers one stand-in camera; no
+// real camera is opened. Started, the stand-in camera draws its own frame (a plain picture: a
+// 640x480 bitmap filled with one colour) and delivers it through NewFrame, which the player
+// shows and hands out from GetCurrentVideoFrame.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -8,8 +10,21 @@ using System.Drawing;
 
 namespace AForge.Video
 {
+    public class NewFrameEventArgs : EventArgs
+    {
+        public NewFrameEventArgs(Bitmap frame)
+        {
+            Frame = frame;
+        }
+
+        public Bitmap Frame { get; private set; }
+    }
+
+    public delegate void NewFrameEventHandler(object sender, NewFrameEventArgs eventArgs);
+
     public interface IVideoSource
     {
+        event NewFrameEventHandler NewFrame;
         bool IsRunning { get; }
         void Start();
         void SignalToStop();
@@ -39,16 +54,21 @@ namespace AForge.Video.DirectShow
         public string MonikerString { get; private set; }
     }
 
-    /// <summary>The devices of a category. The stand-in finds none.</summary>
+    /// <summary>The devices of a category. The stand-in lists its one stand-in camera for video input.</summary>
     public class FilterInfoCollection : ReadOnlyCollection<FilterInfo>
     {
+        /// <summary>Moniker of the stand-in camera.</summary>
+        internal const string StandInMoniker = "stand-in-camera";
+
         public FilterInfoCollection(Guid category)
-            : base(new List<FilterInfo>())
+            : base(category == FilterCategory.VideoInputDevice
+                ? new List<FilterInfo> { new FilterInfo("Stand-in camera", StandInMoniker) }
+                : new List<FilterInfo>())
         {
         }
     }
 
-    /// <summary>A capture device named by its moniker. No device answers to a moniker here, so it never runs.</summary>
+    /// <summary>A capture device named by its moniker. Only the stand-in camera answers; it sends one drawn frame when started.</summary>
     public class VideoCaptureDevice : IVideoSource
     {
         public VideoCaptureDevice(string deviceMoniker)
@@ -56,14 +76,27 @@ namespace AForge.Video.DirectShow
             Source = deviceMoniker;
         }
 
+        public event NewFrameEventHandler NewFrame;
+
         public string Source { get; private set; }
 
         public bool IsRunning { get; private set; }
 
         public void Start()
         {
-            // No camera can be opened under this moniker.
-            IsRunning = false;
+            IsRunning = Source == FilterInfoCollection.StandInMoniker;
+            if (!IsRunning)
+            {
+                return;
+            }
+            using (var frame = new Bitmap(640, 480))
+            {
+                using (var graphics = Graphics.FromImage(frame))
+                {
+                    graphics.Clear(Color.SteelBlue);
+                }
+                NewFrame?.Invoke(this, new NewFrameEventArgs(frame));
+            }
         }
 
         public void SignalToStop()
@@ -82,9 +115,28 @@ namespace AForge.Controls
 {
     using AForge.Video;
 
+    /// <summary>Shows the last frame of its video source and hands out copies of it.</summary>
     public class VideoSourcePlayer : System.Windows.Forms.Control
     {
-        public IVideoSource VideoSource { get; set; }
+        private IVideoSource videoSource;
+        private Bitmap currentFrame;
+
+        public IVideoSource VideoSource
+        {
+            get { return videoSource; }
+            set
+            {
+                if (videoSource != null)
+                {
+                    videoSource.NewFrame -= VideoSource_NewFrame;
+                }
+                videoSource = value;
+                if (videoSource != null)
+                {
+                    videoSource.NewFrame += VideoSource_NewFrame;
+                }
+            }
+        }
 
         public void Start()
         {
@@ -110,10 +162,30 @@ namespace AForge.Controls
             }
         }
 
-        /// <summary>A copy of the last frame, or null when no frame has arrived (always, here).</summary>
+        /// <summary>A copy of the last frame, or null when no frame has arrived.</summary>
         public Bitmap GetCurrentVideoFrame()
         {
-            return null;
+            return currentFrame == null ? null : (Bitmap)currentFrame.Clone();
+        }
+
+        /// <summary>The source's frame belongs to the source, so the player keeps a copy. The stand-in camera sends it on the thread that started it.</summary>
+        private void VideoSource_NewFrame(object sender, NewFrameEventArgs eventArgs)
+        {
+            if (currentFrame != null)
+            {
+                currentFrame.Dispose();
+            }
+            currentFrame = (Bitmap)eventArgs.Frame.Clone();
+            Invalidate();
+        }
+
+        protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
+        {
+            if (currentFrame != null)
+            {
+                e.Graphics.DrawImage(currentFrame, ClientRectangle);
+            }
+            base.OnPaint(e);
         }
     }
 }

@@ -157,8 +157,6 @@ namespace _3DMeetingBar.UI.UserControls.Views.Setting
         /// </summary>
         private void AutoStartCheckBox_UnChecked(object sender, RoutedEventArgs e)
         {
-            // The box also changes when the page shows the saved value: nothing to undo then.
-            if (!settingInfo.AutoStart) return;
             // Writing under HKLM Run needs administrator rights. Any failure here is only shown to
             // the user, and AutoStart is still saved as false afterwards.
             var registryKey = Registry.LocalMachine;
@@ -223,8 +221,6 @@ namespace _3DMeetingBar.UI.UserControls.Views.Setting
         /// </summary>
         private void AutoStartCheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            // The box also changes when the page shows the saved value: nothing to set up then.
-            if (settingInfo.AutoStart) return;
             #region 快捷方式和注册表方式自动启动
 
             var strPath = Path.Combine(System.Windows.Forms.Application.StartupPath, "Media\\AutoUpdater.exe");

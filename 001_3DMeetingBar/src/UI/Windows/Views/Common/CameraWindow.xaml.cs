@@ -6,6 +6,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using AForge.Video;
@@ -57,8 +58,10 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
                 return;
             }
 
-            // Selecting the first item raises SelectionChanged, which starts that camera.
-            this.CameraCombobox.SelectedIndex = 0;
+            // The camera saved by CameraSelectedWindow is selected, or the first when none was
+            // saved or it is gone. Selecting raises SelectionChanged, which starts that camera.
+            var saved = Vm.CameraList.FirstOrDefault(c => c.MonikerString == CameraSelectedWindowVm.SavedMonikerString);
+            this.CameraCombobox.SelectedIndex = Math.Max(0, Vm.CameraList.IndexOf(saved));
         }
 
         /// <summary>

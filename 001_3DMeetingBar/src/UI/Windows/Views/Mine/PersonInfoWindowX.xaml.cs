@@ -116,71 +116,106 @@ namespace _3DMeetingBar.UI.Windows.Views.Mine
         /// <param name="e"></param>
         private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            var fileDialog = new OpenFileDialog();
+            fileDialog.Filter = "图片|*.jpg;*.jpeg;*.png";
+            fileDialog.Multiselect = false;
+            if (fileDialog.ShowDialog() == true)
+            {
+                CutAndUpdateHeadImg(fileDialog.FileName);
+            }
+        }
+
+        /// <summary>
+        /// 拍照更换头像: 选择摄像头, 拍照, 照片同选取的文件一样裁剪、检查并上传
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void PhotoButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            CameraSelectedWindow cameraSelectedWindow = new CameraSelectedWindow();
+            if (!cameraSelectedWindow.Init())
+            {
+                MessageBox.MessageBox.Show("没有摄像头，无法拍照。", "提示");
+                return;
+            }
+            cameraSelectedWindow.Owner = this;
+            if (cameraSelectedWindow.ShowDialog() != true) return;
+
+            // The photo goes to a new file in the temp folder. CameraWindow starts the camera
+            // saved above.
+            string photoPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".jpg");
+            CameraWindow cameraWindow = new CameraWindow(photoPath);
+            cameraWindow.Owner = this;
+            if (cameraWindow.ShowDialog() == true)
+            {
+                CutAndUpdateHeadImg(photoPath);
+            }
+        }
+
+        /// <summary>
+        /// 按 1:1 裁剪图片, 检查大小与宽高比后上传为头像
+        /// </summary>
+        /// <param name="imgPath">选取的文件或拍的照片</param>
+        private void CutAndUpdateHeadImg(string imgPath)
+        {
             try
             {
-                var fileDialog = new OpenFileDialog();
-                fileDialog.Filter = "图片|*.jpg;*.jpeg;*.png";
-                fileDialog.Multiselect = false;
-                if (fileDialog.ShowDialog() == true)
+                // Cropped avatars go into an img_temp folder under the application base
+                // directory, which is created on first use.
+                if (!Directory.Exists(AppDomain.CurrentDomain.BaseDirectory + "img_temp"))
                 {
-                    // Cropped avatars go into an img_temp folder under the application base
-                    // directory, which is created on first use.
-                    if (!Directory.Exists(AppDomain.CurrentDomain.BaseDirectory + "img_temp"))
+                    Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "img_temp");
+                }
+                // The file name is built from a seconds-resolution timestamp plus the source
+                // extension. Two picks in the same second share one path.
+                string sv = AppDomain.CurrentDomain.BaseDirectory + "img_temp" + Path.DirectorySeparatorChar +
+                            DateTime.Now.ToString("yyyyMMddHHmmss") + Path.GetExtension(imgPath);
+                // The ImageWindow arguments 1, 1 and sv request the 1:1 crop and the output
+                // path. The file at sv is only read after the crop window returns true.
+                ImageWindow imageWindow = new ImageWindow(imgPath, 1, 1, sv);
+                if (imageWindow.ShowDialog() == true)
+                {
+                    FileInfo f = new FileInfo(sv);
+                    // The limit applies to the cropped output file, not the picked source:
+                    // 1024 * 1024 * 10 = 10,485,760 bytes.
+                    if (f.Length > 1024 * 1024 * 10)
                     {
-                        Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "img_temp");
+                        MessageBox.MessageBox.Show("图片不能大于10MB。", "提示");
+                        return;
                     }
-                    // The file name is built from a seconds-resolution timestamp plus the source
-                    // extension. Two picks in the same second share one path.
-                    string sv = AppDomain.CurrentDomain.BaseDirectory + "img_temp" + Path.DirectorySeparatorChar +
-                                DateTime.Now.ToString("yyyyMMddHHmmss") + Path.GetExtension(fileDialog.FileName);
-                    // The ImageWindow arguments 1, 1 and sv request the 1:1 crop and the output
-                    // path. The file at sv is only read after the crop window returns true.
-                    ImageWindow imageWindow = new ImageWindow(fileDialog.FileName, 1, 1, sv);
-                    if (imageWindow.ShowDialog() == true)
+
+                    // Image.FromFile keeps the file open until Dispose. Every path below
+                    // disposes before returning, so the file is released before it is
+                    // uploaded.
+                    Image image = Image.FromFile(sv);
+                    // Integer division is used here. For example, 300x300 gives 1, while
+                    // 200x400 gives 0 and is rejected.
+                    if (image.Size.Width / image.Size.Height != 1)
                     {
-                        FileInfo f = new FileInfo(sv);
-                        // The limit applies to the cropped output file, not the picked source:
-                        // 1024 * 1024 * 10 = 10,485,760 bytes.
-                        if (f.Length > 1024 * 1024 * 10)
-                        {
-                            MessageBox.MessageBox.Show("图片不能大于10MB。", "提示");
-                            return;
-                        }
-
-                        // Image.FromFile keeps the file open until Dispose. Every path below
-                        // disposes before returning, so the file is released before it is
-                        // uploaded.
-                        Image image = Image.FromFile(sv);
-                        // Integer division is used here. For example, 300x300 gives 1, while
-                        // 200x400 gives 0 and is rejected.
-                        if (image.Size.Width / image.Size.Height != 1)
-                        {
-                            MessageBox.MessageBox.Show("图片的宽高比应为1:1", "提示");
-                            image.Dispose();
-                            return;
-                        }
-
+                        MessageBox.MessageBox.Show("图片的宽高比应为1:1", "提示");
                         image.Dispose();
-                        // A null result means success. Any other string is an error text to show
-                        // to the user.
-                        string re = Vm.UpdateHeadImg(sv);
-                        if (re != null)
-                        {
-                            MessageBox.MessageBox.Show(re, "提示");
-                        }
-                        else
-                        {
-                            // Type "1" tells ChangeInfoEvent listeners that the value is the local
-                            // avatar path.
-                            ChangeInfoFunc("1", sv);
-                        }
+                        return;
+                    }
+
+                    image.Dispose();
+                    // A null result means success. Any other string is an error text to show
+                    // to the user.
+                    string re = Vm.UpdateHeadImg(sv);
+                    if (re != null)
+                    {
+                        MessageBox.MessageBox.Show(re, "提示");
+                    }
+                    else
+                    {
+                        // Type "1" tells ChangeInfoEvent listeners that the value is the local
+                        // avatar path.
+                        ChangeInfoFunc("1", sv);
                     }
                 }
-
             }
             catch (Exception ex)
             {
-                // Any failure in the dialog, file, image or upload steps ends here. The full
+                // Any failure in the file, image or upload steps ends here. The full
                 // exception text is shown to the user.
                 MessageBox.MessageBox.Show(ex.ToString(), "提示");
             }
