@@ -1,8 +1,8 @@
 // Stand-in for the AForge.NET camera libraries (AForge.Video, AForge.Video.DirectShow,
 // AForge.Controls), which cannot be had here. The device list offers one stand-in camera; no
 // real camera is opened. Started, the stand-in camera draws its own frame (a plain picture: a
-// 640x480 bitmap filled with one colour) and delivers it through NewFrame, which the player
-// shows and hands out from GetCurrentVideoFrame.
+// 640x480 bitmap filled with one colour), which the player shows and hands out from
+// GetCurrentVideoFrame.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -10,21 +10,8 @@ using System.Drawing;
 
 namespace AForge.Video
 {
-    public class NewFrameEventArgs : EventArgs
-    {
-        public NewFrameEventArgs(Bitmap frame)
-        {
-            Frame = frame;
-        }
-
-        public Bitmap Frame { get; private set; }
-    }
-
-    public delegate void NewFrameEventHandler(object sender, NewFrameEventArgs eventArgs);
-
     public interface IVideoSource
     {
-        event NewFrameEventHandler NewFrame;
         bool IsRunning { get; }
         void Start();
         void SignalToStop();
@@ -68,7 +55,7 @@ namespace AForge.Video.DirectShow
         }
     }
 
-    /// <summary>A capture device named by its moniker. Only the stand-in camera answers; it sends one drawn frame when started.</summary>
+    /// <summary>A capture device named by its moniker. Only the stand-in camera answers; it draws its frame when started.</summary>
     public class VideoCaptureDevice : IVideoSource
     {
         public VideoCaptureDevice(string deviceMoniker)
@@ -76,26 +63,23 @@ namespace AForge.Video.DirectShow
             Source = deviceMoniker;
         }
 
-        public event NewFrameEventHandler NewFrame;
-
         public string Source { get; private set; }
 
         public bool IsRunning { get; private set; }
 
+        /// <summary>The frame the stand-in camera drew; null until it is started.</summary>
+        internal Bitmap Frame { get; private set; }
+
         public void Start()
         {
             IsRunning = Source == FilterInfoCollection.StandInMoniker;
-            if (!IsRunning)
+            if (IsRunning && Frame == null)
             {
-                return;
-            }
-            using (var frame = new Bitmap(640, 480))
-            {
-                using (var graphics = Graphics.FromImage(frame))
+                Frame = new Bitmap(640, 480);
+                using (var graphics = Graphics.FromImage(Frame))
                 {
                     graphics.Clear(Color.SteelBlue);
                 }
-                NewFrame?.Invoke(this, new NewFrameEventArgs(frame));
             }
         }
 
@@ -115,26 +99,18 @@ namespace AForge.Controls
 {
     using AForge.Video;
 
-    /// <summary>Shows the last frame of its video source and hands out copies of it.</summary>
+    /// <summary>Shows the frame of its video source and hands out copies of it.</summary>
     public class VideoSourcePlayer : System.Windows.Forms.Control
     {
-        private IVideoSource videoSource;
-        private Bitmap currentFrame;
+        public IVideoSource VideoSource { get; set; }
 
-        public IVideoSource VideoSource
+        /// <summary>The frame the stand-in camera drew, or null when none was drawn.</summary>
+        private Bitmap CurrentFrame
         {
-            get { return videoSource; }
-            set
+            get
             {
-                if (videoSource != null)
-                {
-                    videoSource.NewFrame -= VideoSource_NewFrame;
-                }
-                videoSource = value;
-                if (videoSource != null)
-                {
-                    videoSource.NewFrame += VideoSource_NewFrame;
-                }
+                var device = VideoSource as AForge.Video.DirectShow.VideoCaptureDevice;
+                return device == null ? null : device.Frame;
             }
         }
 
@@ -143,6 +119,7 @@ namespace AForge.Controls
             if (VideoSource != null)
             {
                 VideoSource.Start();
+                Invalidate();
             }
         }
 
@@ -162,28 +139,17 @@ namespace AForge.Controls
             }
         }
 
-        /// <summary>A copy of the last frame, or null when no frame has arrived.</summary>
+        /// <summary>A copy of the frame, or null when no frame was drawn.</summary>
         public Bitmap GetCurrentVideoFrame()
         {
-            return currentFrame == null ? null : (Bitmap)currentFrame.Clone();
-        }
-
-        /// <summary>The source's frame belongs to the source, so the player keeps a copy. The stand-in camera sends it on the thread that started it.</summary>
-        private void VideoSource_NewFrame(object sender, NewFrameEventArgs eventArgs)
-        {
-            if (currentFrame != null)
-            {
-                currentFrame.Dispose();
-            }
-            currentFrame = (Bitmap)eventArgs.Frame.Clone();
-            Invalidate();
+            return CurrentFrame == null ? null : (Bitmap)CurrentFrame.Clone();
         }
 
         protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
         {
-            if (currentFrame != null)
+            if (CurrentFrame != null)
             {
-                e.Graphics.DrawImage(currentFrame, ClientRectangle);
+                e.Graphics.DrawImage(CurrentFrame, ClientRectangle);
             }
             base.OnPaint(e);
         }
