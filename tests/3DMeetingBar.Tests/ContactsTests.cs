@@ -191,9 +191,9 @@ namespace _3DMeetingBar.Tests
             Assert.False(pick.ListSource[2].Selected);
             Assert.Equal(2, pick.SelectedListSource.Count);
 
-            var groups = new GroupUcVm(stopped.Set);
+            var groups = new GroupUcVm(() => { });
             GroupItem shownFirst = null;
-            groups.BackEvent += it => shownFirst = it;
+            groups.BackEvent += it => { shownFirst = it; stopped.Set(); };
             Assert.True(Refresh(groups.GetVersion, groups.GetGroupList));
             Assert.False(groups.HaveGroup);
             Assert.True(string.IsNullOrEmpty(groups.CreateGroup("老王、小李", pick.SelectedListSource.Select(it => it.id).ToList())));
