@@ -451,6 +451,7 @@ namespace _3DMeetingBar
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
             Vm.MaxButtonIcon =
            "pack://application:,,,/3DMeetingBar.Resources;component/Images/Login/Maximization.png";
+            isMax = false;
             ResizeMode = ResizeMode.CanMinimize;
             MenuDockPanel.Visibility = Visibility.Collapsed;
             ContentDockPanel.Visibility = Visibility.Collapsed;
@@ -604,10 +605,11 @@ namespace _3DMeetingBar
 
             notifyIcon = new System.Windows.Forms.NotifyIcon();
             notifyIcon.BalloonTipText = "3D会吧";
-            notifyIcon.ShowBalloonTip(2000);
             notifyIcon.Text = "3D会吧";
             notifyIcon.Icon = System.Drawing.Icon.ExtractAssociatedIcon(System.Windows.Forms.Application.ExecutablePath);
             notifyIcon.Visible = true;
+            // The balloon shows only once the icon is set and visible.
+            notifyIcon.ShowBalloonTip(2000);
             System.Windows.Forms.MenuItem open = new System.Windows.Forms.MenuItem("Open");
             open.Text = "打开";
             open.Click -= Show;

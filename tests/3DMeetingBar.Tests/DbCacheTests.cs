@@ -33,7 +33,7 @@ namespace _3DMeetingBar.Tests
             Assert.True(mh.ModifyMeetingDetailList(L(Detail("1", "周会", "p1", "p2", "d1", "d2"))));
 
             var meeting = Assert.Single(mh.GetMeetingList<MeetingItem>());
-            Assert.Equal("周会:10:00:u-13800000011", meeting.MeetingName + ":" + meeting.StartTime + ":" + meeting.MemberId);
+            Assert.Equal("周会:10:00:1:u-13800000011", meeting.MeetingName + ":" + meeting.StartTime + ":" + meeting.IsOpen + ":" + meeting.MemberId);
             var people = mh.GetMeetingParticipantList<ParticipantsItem>("m1").OrderBy(it => it.MemberId);
             Assert.Equal(new[] { "p1:名p1", "p2:名p2" }, people.Select(it => it.MemberId + ":" + it.NickName));
             var docs = mh.GetMeetingDocumentList<MeetingDocumentItem>("m1").OrderBy(it => it.FileId);
@@ -47,7 +47,7 @@ namespace _3DMeetingBar.Tests
             Assert.Equal(1, Rows("MeetingDetailList"));
             Assert.Equal("周会改", mh.GetMeetingItem<MeetingItem>("m1").MeetingName);
             Assert.Equal("p1", Assert.Single(mh.GetMeetingParticipantList<ParticipantsItem>("m1")).MemberId);
-            mh.DownLoadFile("m1", "d2", "/t/2.pdf"); // MeetingDetailedWindowVm.DownLoadFinish
+            Assert.True(mh.DownLoadFile("m1", "d2", "/t/2.pdf")); // MeetingDetailedWindowVm.DownLoadFinish
             var doc = Assert.Single(mh.GetMeetingDocumentList<MeetingDocumentItem>("m1"));
             Assert.Equal("d2:True:/t/2.pdf", doc.FileId + ":" + doc.IsDownLoad + ":" + doc.SaveWay);
 
@@ -69,16 +69,17 @@ namespace _3DMeetingBar.Tests
                 Assert.True(pb.ModifyPhoneBookList(items, ref ids));
                 Assert.Equal(pass == 0 ? new[] { "f1", "f2" } : new string[0], ids);
                 items.ForEach(it => pb.UpdateNickName(it.friendId, it.nickName));
-                Assert.True(pb.AddPhoneBookDetail(L(new PhoneBookDetailInfo { id = "f1", realName = "王五", areaCode = "86", position = "经理" },
+                Assert.True(pb.AddPhoneBookDetail(L(new PhoneBookDetailInfo { id = "f1", realName = "王五", areaCode = "86", mobile = "13900000001", position = "经理" },
                     new PhoneBookDetailInfo { id = "f2", realName = "李四", areaCode = "852" })));
             }
             Assert.Equal(2, Rows("PhoneBookDetail"));
             var list = pb.GetPhoneBookInfo<PhoneBookItem>().OrderBy(it => it.id);
             Assert.Equal(new[] { "老王:王五:86", "小李:李四:852" }, list.Select(it => it.nickName + ":" + it.realName + ":" + it.areaCode));
 
-            pb.UpdateNickName("f1", "王总");
+            Assert.True(pb.UpdateNickName("f1", "王总"));
             var f1 = pb.GetPhoneBookItemInfo<PhoneBookItem>("f1");
             Assert.Equal("王总:经理", f1.nickName + ":" + f1.position);
+            Assert.Equal("f1", pb.GetPhoneBookItemInfo<PhoneBookItem>("86", "13900000001").id);
         }
 
         [Fact]
@@ -104,6 +105,9 @@ namespace _3DMeetingBar.Tests
             Assert.True(gh.ModifyGroupMemberList(members.Skip(1).ToList()));
             Assert.Equal(new[] { "b" }, gh.GetGroupMemberList<string>("g1"));
             Assert.Equal("1", gh.GetGroupItem<GroupItem>("g1").count);
+            Assert.True(gh.ModifyGroupListCount("g1", "1"));
+            Assert.True(gh.UpdateGroupName("g1", "同事"));
+            Assert.False(gh.UpdateGroupName("g9", "同事"));
         }
 
         [Fact]
@@ -123,6 +127,8 @@ namespace _3DMeetingBar.Tests
             var company = ch.GetCompanyInfo<CompanyRow>("c1");
             Assert.Equal("三维科技:2:2", company.CompanyName + ":" + company.VersionNo + ":" + company.Count);
             Assert.Equal(new[] { "u1", "u2" }, ch.GetCompanyMemberList<string>("c1").OrderBy(it => it));
+            // a company without members
+            Assert.True(ch.ModifyCompanyMemberList(new List<CompanyGroupItemInfo>()));
         }
 
         [Fact]
@@ -144,6 +150,7 @@ namespace _3DMeetingBar.Tests
             var f1 = fh.GetFileItem<FileItem>("f1");
             Assert.Equal("c.pdf:True:/t/a.pdf", f1.FileName + ":" + f1.IsDownLoad + ":" + f1.SaveWay);
 
+            Assert.True(fh.RenameFile("f1", "d.pdf"));
             fh.DeleteFileItem("f2");
             Assert.Equal("f1", Assert.Single(fh.GetFileList<FileItem>()).FileId);
         }
@@ -194,7 +201,7 @@ namespace _3DMeetingBar.Tests
         {
             return new MeetingDetailInfo
             {
-                id = "m1", versionNo = version, name = name, roomId = "r1", startTime = "10:00", memberId = ServicesManagers.UserDetail.id,
+                id = "m1", versionNo = version, name = name, roomId = "r1", startTime = "10:00", isOpen = "1", memberId = ServicesManagers.UserDetail.id,
                 participants = peopleAndDocs.Where(it => it.StartsWith("p")).Select(it => new MeetingParticipant { meetingId = "m1", memberId = it, memberRealName = "名" + it }).ToList(),
                 documents = peopleAndDocs.Where(it => it.StartsWith("d")).Select(it => new MeetingDocument { meetingId = "m1", fileId = it, fileName = it + ".pdf", fileSize = "1" }).ToList(),
             };

@@ -64,6 +64,7 @@ namespace _3DMeetingBar.Tests
             var vm = new FileUcVm();
             var messages = new List<string>();
             vm.MessageEvent += messages.Add;
+            BaseFunc.ServerUrl = null; // as after a start offline: the upload reads the address itself
             FileItem item = Uploaded(vm, messages, "plan.txt", 10);
             Assert.Equal(1, vm.FileCount);
 
@@ -114,10 +115,13 @@ namespace _3DMeetingBar.Tests
             FileItem item = Uploaded(vm, messages, "big.bin", 350000);
             var progress = new List<double>();
             item.PropertyChanged += (s, e) => { if (e.PropertyName == "Progress") lock (progress) progress.Add(item.Progress); };
+            // a longer older file of that name is replaced
+            string saved = Path.Combine(ServicesManagers.settingInfo.SavePath, item.FileName);
+            Directory.CreateDirectory(ServicesManagers.settingInfo.SavePath);
+            File.WriteAllBytes(saved, new byte[400000]);
 
             Assert.Null(vm.DownloadFile(item));
             WaitFor(() => item.IsDownLoad);
-            string saved = Path.Combine(ServicesManagers.settingInfo.SavePath, item.FileName);
             Assert.Equal(saved, item.SaveWay);
             Assert.Equal(350000, new FileInfo(saved).Length);
             Assert.False(item.IsDownloading);
@@ -165,6 +169,10 @@ namespace _3DMeetingBar.Tests
             Assert.Equal("张三", ServicesManagers.UserDetail.realName);
             string head = Path.Combine(Path.GetTempPath(), mobile + ".png");
             File.WriteAllBytes(head, new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+            string url = BaseFunc.ServerUrl;
+            BaseFunc.ServerUrl = "http://127.0.0.1:9"; // no server there
+            Assert.Equal("与服务器失去连接。", vm.UpdateHeadImg(head));
+            BaseFunc.ServerUrl = url;
             Assert.Null(vm.UpdateHeadImg(head));
             Assert.Equal(head, vm.HeadImg);
 

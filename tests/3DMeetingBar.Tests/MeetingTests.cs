@@ -208,6 +208,9 @@ namespace _3DMeetingBar.Tests
             string id = Create(60, 60, null, new List<string> { fileId });
             List();
             var vm = Details(id);
+            // a longer older file of that name is replaced
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, Path.GetFileName(path)), "an older and longer file");
 
             Assert.Null(vm.DownLoad(fileId));
             var row = vm.FileListSource.Single();

@@ -148,10 +148,11 @@ namespace _3DMeetingBar.DBHelper
             }
 
             //更新本公司群成员的数量
-            ModifyCompanyListCount(ListData[0].companyGroupId, ListData.Count().ToString());
+            if (ListData.Count > 0)
+                ModifyCompanyListCount(ListData[0].companyGroupId, ListData.Count().ToString());
 
             // The count update uses the first item's companyGroupId as [CompanyId], so all items
-            // are taken to belong to one group. An empty list throws at ListData[0]. The count
+            // are taken to belong to one group; an empty list has no group to count. The count
             // written is this list's size, for example 12 items gives "12". Whether that update
             // succeeds is not checked.
             return true;

@@ -119,8 +119,8 @@ namespace _3DMeetingBar.DBHelper
                 return false;
             }
            
-            // The result is true only when ExecuteNonQuery reports zero or fewer affected rows.
-            return SqliteHelper.ExecuteNonQuery(sql, dbParameterList.ToArray())<=0;
+            // The result is true when the count row was updated.
+            return SqliteHelper.ExecuteNonQuery(sql, dbParameterList.ToArray())>0;
         }
 
         /// <summary>
@@ -170,9 +170,8 @@ namespace _3DMeetingBar.DBHelper
             dbParameterList.Add(SqliteHelper.CreateInParameter("@ByMobile", ServicesManagers.loginInfo.mobile, DbType.String, 50));
             dbParameterList.Add(SqliteHelper.CreateInParameter("@id", id, DbType.String, 50));
             dbParameterList.Add(SqliteHelper.CreateInParameter("@name", name, DbType.String, 50));
-            // As in ModifyGroupListCount, the result is true only when zero or fewer rows were
-            // affected.
-            return SqliteHelper.ExecuteNonQuery(sql, dbParameterList.ToArray())<=0;
+            // As in ModifyGroupListCount, the result is true when the row was updated.
+            return SqliteHelper.ExecuteNonQuery(sql, dbParameterList.ToArray())>0;
         }
         #endregion
 

@@ -132,7 +132,7 @@ namespace _3DMeetingBar.DBHelper
                 SqliteParameterList.Add(SqliteHelper.CreateInParameter("@UpdateDate", item.updateDate, System.Data.DbType.String, 50));
                 if (IsExist)
                 {
-                    SqlStr = "UPDATE [MeetingDetailList] SET [VersionId]=@VersionId,[MeetingName]=@MeetingName,[MeetingRoomId]=@MeetingRoomId,[StartTime]=@StartTime,[TimeLength]=@TimeLength,[Status]=@Status,[Remarks]=@Remarks,[MemberId]=@MemberId,[CreateDate]=@CreateDate,[UpdateDate]=@UpdateDate WHERE [ByMobile]=@ByMobile AND [MeetingId]=@MeetingId;";
+                    SqlStr = "UPDATE [MeetingDetailList] SET [VersionId]=@VersionId,[MeetingName]=@MeetingName,[MeetingRoomId]=@MeetingRoomId,[StartTime]=@StartTime,[TimeLength]=@TimeLength,[IsOpen]=@IsOpen,[Status]=@Status,[Remarks]=@Remarks,[MemberId]=@MemberId,[CreateDate]=@CreateDate,[UpdateDate]=@UpdateDate WHERE [ByMobile]=@ByMobile AND [MeetingId]=@MeetingId;";
                 }
                 else
                 {
@@ -500,9 +500,8 @@ namespace _3DMeetingBar.DBHelper
                 // not recorded.
                 return false;
             }
-            // The return value is true when no row was changed and false when the update
-            // succeeded, the reverse of the other methods here.
-            return SqliteHelper.ExecuteNonQuery(SqlStr, SqliteParameterList.ToArray()) <= 0 ? true : false;
+            // The return value is true when the update succeeded, as in the other methods here.
+            return SqliteHelper.ExecuteNonQuery(SqlStr, SqliteParameterList.ToArray()) > 0 ? true : false;
         }
         /// <summary>
         /// 删除文档多余数据

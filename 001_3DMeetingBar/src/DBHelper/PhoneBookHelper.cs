@@ -56,8 +56,7 @@ namespace _3DMeetingBar.DBHelper
                 // AddPhoneBookDetail matches on UserDetail.mobile.
                 int count = Convert.ToInt32(SqliteHelper.ExecuteScalar(sql, SqlParams.ToArray()));
                 IsExist = count > 0;
-                // @realName is added here from nickName; the insert branch adds a second @realName
-                // holding "", so both share one name in the collection.
+                // @realName is added here from nickName; the insert branch sets it to "" instead.
                 SqlParams.Add(SqliteHelper.CreateInParameter("@realName", item.nickName, DbType.String, 50));
                 SqlParams.Add(SqliteHelper.CreateInParameter("@userType", item.phoneBook, DbType.String, 50));
                 SqlParams.Add(SqliteHelper.CreateInParameter("@areaCode", item.friendAreaCode, DbType.String, 50));
@@ -73,7 +72,7 @@ namespace _3DMeetingBar.DBHelper
                     // cleared.
                     MemberIds.Add(item.friendId);
                     SqlParams.Add(SqliteHelper.CreateInParameter("@nickName", item.nickName, DbType.String, 50));
-                    SqlParams.Add(SqliteHelper.CreateInParameter("@realName", "", DbType.String, 50));
+                    SqlParams.Find(it => it.ParameterName == "@realName").Value = "";
                     SqlParams.Add(SqliteHelper.CreateInParameter("@mobile", "", DbType.String, 50));
                     SqlParams.Add(SqliteHelper.CreateInParameter("@headImg", "", DbType.String, 50));
                     SqlParams.Add(SqliteHelper.CreateInParameter("@position", "", DbType.String, 50));
@@ -214,12 +213,13 @@ namespace _3DMeetingBar.DBHelper
         /// </summary>
         public T GetPhoneBookItemInfo<T>(string area, string mobile)
         {
-            // The mobile argument is used as the owner key [ByMobile], not as the contact's
-            // [mobile]; only the first matching row with that area code is returned.
-            string sql = @"SELECT [id],[nickName],[realName],[userType],[mobile],[areaCode],[headImg],[position],[versionNo],[bindWx],[companyGroupId] FROM [PhoneBookDetail] WHERE [ByMobile]=@ByMobile AND [areaCode]=@areaCode";
+            // The contact of the current account with this area code and mobile; the first match
+            // is returned.
+            string sql = @"SELECT [id],[nickName],[realName],[userType],[mobile],[areaCode],[headImg],[position],[versionNo],[bindWx],[companyGroupId] FROM [PhoneBookDetail] WHERE [ByMobile]=@ByMobile AND [areaCode]=@areaCode AND [mobile]=@mobile";
             List<SQLiteParameter> SqlParams = new List<SQLiteParameter>();
-            SqlParams.Add(SqliteHelper.CreateInParameter("@ByMobile", mobile, DbType.String, 50));
+            SqlParams.Add(SqliteHelper.CreateInParameter("@ByMobile", ServicesManagers.UserDetail.mobile, DbType.String, 50));
             SqlParams.Add(SqliteHelper.CreateInParameter("@areaCode", area, DbType.String, 50));
+            SqlParams.Add(SqliteHelper.CreateInParameter("@mobile", mobile, DbType.String, 50));
             return SqliteHelper.ExecuteItem<T>(sql, SqlParams.ToArray());
         }
         /// <summary>
@@ -261,8 +261,8 @@ namespace _3DMeetingBar.DBHelper
             SqlParams.Add(SqliteHelper.CreateInParameter("@id", id, DbType.String, 50));
             SqlParams.Add(SqliteHelper.CreateInParameter("@nickName", nickName, DbType.String, 50));
             int count = SqliteHelper.ExecuteNonQuery(sql, SqlParams.ToArray());
-            // Returns true when no row was updated and false when one was.
-            return count <= 0;
+            // Returns true when the row was updated.
+            return count > 0;
         }
 
 

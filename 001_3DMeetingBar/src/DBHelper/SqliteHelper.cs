@@ -215,9 +215,8 @@ namespace _3DMeetingBar.DBHelper
                         foreach (KeyValuePair<string, List<SQLiteParameter>> kvp in list)
                         {
                             command.CommandText = kvp.Key;
-                            // Parameters are added without clearing earlier ones, so each statement
-                            // also carries the previous statements' parameters; matching relies on
-                            // names.
+                            // Each statement carries only its own parameters.
+                            command.Parameters.Clear();
                             if (kvp.Value != null) { command.Parameters.AddRange(kvp.Value.ToArray()); }
                             command.ExecuteNonQuery();
                         }

@@ -39,18 +39,17 @@ namespace _3DMeetingBar.DBHelper
         /// <returns></returns>
         public static int SortStr(string str1, string str2)
         {
-            // A comma inside either argument splits it further. For example, "a,b" and "c" give
-            // ["a","b","c"], and arr[0] is "a", which is not str1.
-            string[] arr = (str1 + "," + str2).Split(',');
+            string[] arr = new[] { str1, str2 };
             //按首字母排序
             CultureInfo CI = new CultureInfo(0x0804);//根据语言种类不同
-            // The sort uses the current thread culture's comparer.
-            Array.Sort(arr); //该方法仅针对英文字母进行排序
-            // Returns 1 when str1 sorts first and -1 otherwise. It never returns 0: equal strings
-            // return 1.
+            // The sort uses the Chinese (PRC) culture's comparer.
+            Array.Sort(arr, StringComparer.Create(CI, false));
+            // As a comparison: 0 for equal strings, -1 when str1 sorts first and 1 otherwise.
+            if (String.Compare(str1, str2, false, CI) == 0)
+                return 0;
             if (arr[0] == str1)
-                return 1;
-            else return -1;
+                return -1;
+            else return 1;
         }
         /// <summary>
         /// 排序列表
@@ -66,15 +65,13 @@ namespace _3DMeetingBar.DBHelper
             if (type.Value == 1)
             {
                 CultureInfo CI = new CultureInfo(0x0804);//根据语言种类不同
-                Array.Sort(arr);
+                Array.Sort(arr, StringComparer.Create(CI, false));
             }
             else
             {
                 CultureInfo CI = new CultureInfo(0x20804);//根据语言种类不同
-                // This changes the culture for everything that later runs on this thread, not only
-                // for this sort.
-                Thread.CurrentThread.CurrentCulture = CI;
-                Array.Sort(arr); //该方法仅针对英文字母进行排序
+                // Only this sort uses the culture; the thread's culture is left as it is.
+                Array.Sort(arr, StringComparer.Create(CI, false));
             }
             return arr.ToList();
         }

@@ -286,6 +286,8 @@ namespace _3DMeetingBar.Services.Functions
             // the request through HttpWebRequest.
             if (IsConnected())
             {
+                // Started offline, the address is read once the network is back.
+                if (ServerUrl == null) CreateConnected();
                 Byte[] fileValue;
                 using (var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
@@ -299,20 +301,29 @@ namespace _3DMeetingBar.Services.Functions
                 var uri = ServerUrl + "/" + url;
                 var contentType = "pc";
 
-                HttpWebRequest request = FormUpload.MultipartFormDataPost(uri, contentType, formData);
-
-                WebResponse response = request.GetResponse();
-                String responseJson;
-                using (Stream stream = response.GetResponseStream())
+                // An error status or a failed connection throws: the caller then gets null, as for
+                // no reply.
+                try
                 {
-                    var streamReader = new StreamReader(response.GetResponseStream());
-                    responseJson = streamReader.ReadToEnd();
-                    streamReader.Close();
-                    streamReader.Dispose();
-                }
+                    HttpWebRequest request = FormUpload.MultipartFormDataPost(uri, contentType, formData);
 
-                returnValue = JsonConvert.DeserializeObject<RestRequest<T>>(responseJson);
-                response.Close();
+                    WebResponse response = request.GetResponse();
+                    String responseJson;
+                    using (Stream stream = response.GetResponseStream())
+                    {
+                        var streamReader = new StreamReader(response.GetResponseStream());
+                        responseJson = streamReader.ReadToEnd();
+                        streamReader.Close();
+                        streamReader.Dispose();
+                    }
+
+                    returnValue = JsonConvert.DeserializeObject<RestRequest<T>>(responseJson);
+                    response.Close();
+                }
+                catch (WebException ex)
+                {
+                    Console.WriteLine(ex.Message);
+                }
             }
             else
             {
@@ -329,6 +340,8 @@ namespace _3DMeetingBar.Services.Functions
         {
             if (IsConnected())
             {
+                // Started offline, the address is read once the network is back.
+                if (ServerUrl == null) CreateConnected();
                 Byte[] fileValue;
                 using (var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
@@ -346,18 +359,28 @@ namespace _3DMeetingBar.Services.Functions
 
                 request.BeginGetResponse((ar) =>
                 {
-                    WebResponse response = request.EndGetResponse(ar);
-                    String responseJson;
-                    using (Stream stream = response.GetResponseStream())
+                    // An error status or a failed connection throws here, on a pool thread: the
+                    // callback then gets null, as for no reply.
+                    RestRequest<T> returnValue = null;
+                    try
                     {
-                        var streamReader = new StreamReader(response.GetResponseStream());
-                        responseJson = streamReader.ReadToEnd();
-                        streamReader.Close();
-                        streamReader.Dispose();
-                    }
+                        WebResponse response = request.EndGetResponse(ar);
+                        String responseJson;
+                        using (Stream stream = response.GetResponseStream())
+                        {
+                            var streamReader = new StreamReader(response.GetResponseStream());
+                            responseJson = streamReader.ReadToEnd();
+                            streamReader.Close();
+                            streamReader.Dispose();
+                        }
 
-                    RestRequest<T> returnValue = JsonConvert.DeserializeObject<RestRequest<T>>(responseJson);
-                    response.Close();
+                        returnValue = JsonConvert.DeserializeObject<RestRequest<T>>(responseJson);
+                        response.Close();
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine(ex.Message);
+                    }
 
                     callBack.Invoke(returnValue);
                 }, null);
@@ -379,6 +402,8 @@ namespace _3DMeetingBar.Services.Functions
         {
             if (IsConnected())
             {
+                // Started offline, the address is read once the network is back.
+                if (ServerUrl == null) CreateConnected();
                 var request = new RestRequest(url, Method.POST);
                 if (makeHead)
                     BuildHead(request);

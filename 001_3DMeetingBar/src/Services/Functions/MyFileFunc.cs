@@ -137,30 +137,39 @@ namespace _3DMeetingBar.Services.Functions
             // fire off asynchronous call to start downloading the file
             request.BeginGetResponse(ar =>
             {   //once connected to the server, this method is called
-                var response = request.EndGetResponse(ar);  // fetch the response
-                if (TotalBytes == 0) TotalBytes = response.ContentLength;
-                using (FileStream fs = new FileStream(FileName, FileMode.Create))
+                // An error status or a failed connection throws here, on a pool thread: the
+                // download then ends without finishing.
+                try
                 {
-                    // open the response stream and start reading
-                    using (Stream str = response.GetResponseStream())
+                    var response = request.EndGetResponse(ar);  // fetch the response
+                    if (TotalBytes == 0) TotalBytes = response.ContentLength;
+                    using (FileStream fs = new FileStream(FileName, FileMode.Create))
                     {
-                        while (IsDownloading)
+                        // open the response stream and start reading
+                        using (Stream str = response.GetResponseStream())
                         {
-                            Byte[] buffer = new Byte[readBytes];
-                            int read = str.Read(buffer, 0, buffer.Length); // read up to readBytes
-                            if (read > 0)
+                            while (IsDownloading)
                             {
-                                fs.Write(buffer, 0, read);   // write the bytes to the file
-                                DownloadBytes += read;       // and update our counters
-                                SetProgressBar(fileId, DownloadBytes, TotalBytes);      // update our progressbar
-                            }
-                            if (DownloadBytes == TotalBytes || read <= 0)       // check for download end
-                            {
-                                IsDownloading = false;
-                                DownLoadFinish(fileId, FileName);
+                                Byte[] buffer = new Byte[readBytes];
+                                int read = str.Read(buffer, 0, buffer.Length); // read up to readBytes
+                                if (read > 0)
+                                {
+                                    fs.Write(buffer, 0, read);   // write the bytes to the file
+                                    DownloadBytes += read;       // and update our counters
+                                    SetProgressBar(fileId, DownloadBytes, TotalBytes);      // update our progressbar
+                                }
+                                if (DownloadBytes == TotalBytes || read <= 0)       // check for download end
+                                {
+                                    IsDownloading = false;
+                                    DownLoadFinish(fileId, FileName);
+                                }
                             }
                         }
                     }
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.Message);
                 }
             }, null);
             return true;
@@ -181,30 +190,39 @@ namespace _3DMeetingBar.Services.Functions
             // fire off asynchronous call to start downloading the file
             request.BeginGetResponse(ar =>
             {   //once connected to the server, this method is called
-                var response = request.EndGetResponse(ar);  // fetch the response
-                if (TotalBytes == 0) TotalBytes = response.ContentLength;
-                using (FileStream fs = new FileStream(FileName, FileMode.Create))
+                // An error status or a failed connection throws here, on a pool thread: the
+                // download then ends without finishing.
+                try
                 {
-                    // open the response stream and start reading
-                    using (Stream str = response.GetResponseStream())
+                    var response = request.EndGetResponse(ar);  // fetch the response
+                    if (TotalBytes == 0) TotalBytes = response.ContentLength;
+                    using (FileStream fs = new FileStream(FileName, FileMode.Create))
                     {
-                        while (IsDownloading)
+                        // open the response stream and start reading
+                        using (Stream str = response.GetResponseStream())
                         {
-                            Byte[] buffer = new Byte[readBytes];
-                            int read = str.Read(buffer, 0, buffer.Length); // read up to readBytes
-                            if (read > 0)
+                            while (IsDownloading)
                             {
-                                fs.Write(buffer, 0, read);   // write the bytes to the file
-                                DownloadBytes += read;       // and update our counters
-                                SetProgressBar(fileId, DownloadBytes, TotalBytes);      // update our progressbar
-                            }
-                            if (DownloadBytes == TotalBytes || read <= 0)       // check for download end
-                            {
-                                IsDownloading = false;
-                                DownLoadFinish(meetingID,fileId, FileName);
+                                Byte[] buffer = new Byte[readBytes];
+                                int read = str.Read(buffer, 0, buffer.Length); // read up to readBytes
+                                if (read > 0)
+                                {
+                                    fs.Write(buffer, 0, read);   // write the bytes to the file
+                                    DownloadBytes += read;       // and update our counters
+                                    SetProgressBar(fileId, DownloadBytes, TotalBytes);      // update our progressbar
+                                }
+                                if (DownloadBytes == TotalBytes || read <= 0)       // check for download end
+                                {
+                                    IsDownloading = false;
+                                    DownLoadFinish(meetingID,fileId, FileName);
+                                }
                             }
                         }
                     }
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.Message);
                 }
             }, null);
             return true;

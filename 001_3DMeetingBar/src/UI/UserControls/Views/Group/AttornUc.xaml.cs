@@ -30,7 +30,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
         internal AttornUcVm Vm { get; set; }
 
         /// <summary>
-        /// One shared window is created on first use of Instance.
+        /// One shared window is created on first use of Instance, and again after it was closed.
         /// </summary>
         private static AttornUc m_Instance;
 
@@ -41,6 +41,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
                 if (m_Instance == null)
                 {
                     m_Instance = new AttornUc();
+                    m_Instance.Closed += (s, e) => m_Instance = null;
                 }
                 return m_Instance;
             }

@@ -90,9 +90,10 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
         {
             List<string> resultName = new List<string>( Vm.GroupMemberListSource.Select(it =>it.nickName));
             List<string> resultId = new List<string>(Vm.GroupMemberListSource.Select(it =>it.MemberId));
-            // Removes the current user by name and by id, then drops the first two entries of each
-            // list; the two lists must stay in step so names still line up with ids.
-            resultName.Remove(UserDetail.realName);
+            // Removes the current user's entry (found by id) from both lists, then drops the first
+            // two entries of each list; the two lists must stay in step so names still line up
+            // with ids.
+            resultName.RemoveAt(resultId.IndexOf(UserDetail.id));
             // RemoveAt throws if fewer than two entries remain, so the member list must hold at
             // least two leading entries beyond the current user.
             resultName.RemoveAt(0);

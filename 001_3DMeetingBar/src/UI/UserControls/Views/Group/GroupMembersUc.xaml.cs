@@ -108,9 +108,8 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
                                          select it.nickName);
             var ids = new List<string>(from it in Vm.GroupMemberListSource
                                        select it.MemberId);
-            // The current user is removed by real name from the nicks and by id from the ids. Only
-            // the first match is removed.
-            nicks.Remove(ServicesManagers.UserDetail.realName);
+            // The current user's entry is removed at the same place from both lists, found by id.
+            nicks.RemoveAt(ids.IndexOf(ServicesManagers.UserDetail.id));
             // The first two remaining entries are dropped from each list. At least two entries
             // must remain here, or RemoveAt throws.
             nicks.RemoveAt(0);

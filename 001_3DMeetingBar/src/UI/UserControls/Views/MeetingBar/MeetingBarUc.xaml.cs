@@ -291,11 +291,12 @@ namespace _3DMeetingBar.UI.UserControls.Views.MeetingBar
             
             var rets = Vm.DeleteMeeting(meetingItem.MeetingId);
             // A null return means the delete succeeded. The item is removed locally without
-            // reloading the list.
+            // reloading the list, and the empty-state panel follows the list.
             if (rets == null)
             {
                 if (Vm.MeetingListSource != null && Vm.MeetingListSource.Count > 0)
                     Vm.MeetingListSource.Remove(meetingItem);
+                Vm.HaveMeeting = Vm.MeetingListSource != null && Vm.MeetingListSource.Count > 0;
             }
             else
             {

@@ -162,8 +162,8 @@ namespace _3DMeetingBar.UI.UserControls.Views.Setting
             var registryKey = Registry.LocalMachine;
             try
             {
-                var key = registryKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
-                key.DeleteValue("3D会吧");
+                using (var key = registryKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true))
+                    key.DeleteValue("3D会吧");
                 registryKey.Close();
             }
             catch (System.Exception ex)
@@ -234,9 +234,14 @@ namespace _3DMeetingBar.UI.UserControls.Views.Setting
             //注册表中不存在对应启动项时 创建快捷方式并写入注册表
             if (run != null && run.GetValue("3D会吧") == null)
             {
-                // The result of Create is not checked. The Run value written next points at the
-                // shortcut, not directly at the executable.
-                Create(Path.Combine(System.Windows.Forms.Application.StartupPath, "Media"), "3D会吧", strPath);
+                // Without the shortcut nothing is registered and AutoStart is not saved. The Run
+                // value written next points at the shortcut, not directly at the executable.
+                if (!Create(Path.Combine(System.Windows.Forms.Application.StartupPath, "Media"), "3D会吧", strPath))
+                {
+                    run.Close();
+                    MessageBox.Show("创建开机启动快捷方式失败。", "温馨提示");
+                    return;
+                }
                 try
                 {
                     //快捷方式的路径
@@ -249,6 +254,8 @@ namespace _3DMeetingBar.UI.UserControls.Views.Setting
                     MessageBox.Show(ex.Message.ToString(), "温馨提示");
                 }
             }
+
+            if (run != null) run.Close();
 
             #endregion
 

@@ -43,6 +43,7 @@ namespace _3DMeetingBar.UI.Windows.Models.Common
             headImg = item.headImg;
             Selected = item.Selected;
             isExpanded = item.isExpanded;
+            Type = item.Type;
             // Throws if the source item's ChildList was set to null.
             ChildList = new List<PersonSelectedItem>(item.ChildList);
         }

@@ -76,8 +76,7 @@ namespace _3DMeetingBar.UI.Windows.ViewModels.Common
             if (haveMembers)
             {
                 CompanyHelper.Instance.DeleteCompanyMember(companyId);
-                if (members.Body.Count > 0)
-                    CompanyHelper.Instance.ModifyCompanyMemberList(members.Body);
+                CompanyHelper.Instance.ModifyCompanyMemberList(members.Body);
                 Dictionary<string, PhoneBookItem> people = GroupMembersUcVm.GetPeople(members.Body.Where(it => it.memberId != selfId).Select(it => it.memberId));
                 foreach (var member in members.Body)
                 {

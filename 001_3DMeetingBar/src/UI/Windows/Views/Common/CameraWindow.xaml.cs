@@ -101,6 +101,7 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
             catch
             {
                 // Returning here leaves the window open so the user can try again.
+                currentCameraImg?.Dispose();
                 MessageBox.Show("拍照失败。", "异常");
                 return;
             }

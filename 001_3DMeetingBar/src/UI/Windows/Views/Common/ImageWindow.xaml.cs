@@ -166,7 +166,8 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
             ScaleTextBox.Text = 100.ToString();
             ColLeft.Width = new GridLength(0);
             // The frame starts full width at the top-left. In free mode it is half the image
-            // height; with a ratio its height is width / AspectRatio.
+            // height; with a ratio its height is width / AspectRatio, or, where that is taller
+            // than the image, it is full height and as wide as the ratio allows.
             CutBorder.Width = MainImg.Width;
             if (Vm.AspectRatio < 0)
             {
@@ -176,6 +177,11 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
             else
             {
                 CutBorder.Height = CutBorder.Width / Vm.AspectRatio;
+                if (CutBorder.Height > Vm.ViewImgHeight)
+                {
+                    CutBorder.Height = Vm.ViewImgHeight;
+                    CutBorder.Width = CutBorder.Height * Vm.AspectRatio;
+                }
                 RowTop.Height = new GridLength(0);
             }
         }

@@ -141,7 +141,16 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
             {
                 Vm.CurrentItem.IsCreate = false;
                 if (ISExits)
-                    Vm.QuitCompany();
+                {
+                    // As for a plain member's exit: on failure the list is reloaded and the error
+                    // is shown.
+                    string error = Vm.QuitCompany();
+                    if (error != null)
+                    {
+                        Init(Vm.CurrentItem.id);
+                        MessageBox.Show(error, "提示");
+                    }
+                }
             }
         }
 

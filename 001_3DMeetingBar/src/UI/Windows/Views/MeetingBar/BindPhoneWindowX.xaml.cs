@@ -253,9 +253,9 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                 }
                 else
                 {
-                    // The untrimmed number is sent here, while the trimmed form is stored in the
-                    // login info below.
-                    string re = Vm.WeChatBindingMobile(BindingMobileTextBox.Text, BindingCodeTextBox.Text.Trim());
+                    // The trimmed number is sent, as for the code request and as stored in the login
+                    // info below.
+                    string re = Vm.WeChatBindingMobile(BindingMobileTextBox.Text.Trim(), BindingCodeTextBox.Text.Trim());
 
                     if (re == null)
                     {

@@ -132,22 +132,25 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             // The slider runs in seconds, from zero up to the media length, e.g. a 90.5 s clip
             // gives Maximum 90.5.
             sliderPosition.Maximum = MediaPlayer.NaturalDuration.TimeSpan.TotalSeconds;
+            // A new timer is made every time media opens; the earlier one is stopped first.
+            timer?.Stop();
             timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromSeconds(1);
-            // A new timer is made every time media opens; earlier timers are not stopped here.
             timer.Tick += new EventHandler(timer_tick);
             timer.Start();
         }
 
         private void timer_tick(object sender, EventArgs e)
         {
-            // Setting Value also raises ValueChanged, which writes the position back into the
-            // player once a second.
+            // The slider follows the player without raising ValueChanged, which would seek the
+            // player to where it already is once a second.
+            sliderPosition.ValueChanged -= sliderPosition_ValueChanged;
             sliderPosition.Value = MediaPlayer.Position.TotalSeconds;
+            sliderPosition.ValueChanged += sliderPosition_ValueChanged;
         }
         private void sliderPosition_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            // Runs both for user drags and for timer updates, since both change Value.
+            // Runs for user drags; the timer's updates do not raise it.
             MediaPlayer.Position = TimeSpan.FromSeconds(sliderPosition.Value);
         }
     }

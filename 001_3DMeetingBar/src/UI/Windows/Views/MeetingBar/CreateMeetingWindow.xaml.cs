@@ -255,15 +255,14 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                     Vm.request.participantIds.Remove(ServicesManagers.UserDetail.id); //移除
 
 				// When no seating was set, the first scene the server returns for the room's Scale
-				// is used. If the call fails, sceneId and seats stay null.
+				// is used. If the call fails or returns no scene, sceneId and seats stay null.
 				if (Vm.ScenedID == null) {
 					RestRequest<List<MeetingRoomSceneModel>> reqMeetingRoomScene = MeetingBarFunc.Instance.GetMeetingRoomSceneList(roomitem.Scale);
 					if (reqMeetingRoomScene == null) {
 						//网络异常，请检查网络配置
 					} else {
 						if (reqMeetingRoomScene.Head.Code == 200) {
-							if (reqMeetingRoomScene.Body != null) {
-								// First() throws when the server returns an empty list.
+							if (reqMeetingRoomScene.Body != null && reqMeetingRoomScene.Body.Count > 0) {
 								MeetingRoomSceneModel itemMST = reqMeetingRoomScene.Body.First();
 								Vm.ScenedID = itemMST.Id;
 								Vm.Seats = itemMST.Seat;
@@ -288,7 +287,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                 if (checkResult != null)
                 {
                     //发起会议异常
-                    MessageBoxCustom.Show(string.Format("添加人数超过当前{0}人会议室规模，请重新选择", roomitem.Type == "0" ? roomitem.Scale : "5"), "提示");
+                    MessageBoxCustom.Show(checkResult, "提示");
                     return;
                 }
 
@@ -568,6 +567,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                 else
                 {
                     WebBrowser webBrowser = new WebBrowser();
+                    new Window { Content = webBrowser, Owner = this }.Show();
                     webBrowser.Navigate(new Uri(fileUrl));
                 }
             }

@@ -292,6 +292,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                 else
                 {
                     WebBrowser web = new WebBrowser();
+                    new Window { Content = web, Owner = this }.Show();
                     web.Navigate(new Uri(urlPath));
                 }
             }

@@ -122,8 +122,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
 
         private void EndButton_OnClick(object sender, RoutedEventArgs e)
         {
-            // The window closes before the seat dialog opens, and the dialog's Owner is then set
-            // to this already closed window.
+            // Close() only hides this window (WindowBase), so it can still own the seat dialog.
             Close();
             // With no scene chosen, next step only closes the window.
             if (Vm.CurrentScene != null)

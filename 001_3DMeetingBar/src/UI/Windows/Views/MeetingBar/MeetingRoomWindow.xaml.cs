@@ -257,10 +257,10 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                         {
                             this.Width = this.Height * m_InnerAspectRatio;
                         }
-                        // Stored truncated to whole units so the next comparison with Height
-                        // matches the value just applied.
-                        m_LastWidth = (int)this.Width;
-                        m_LastHeight = (int)this.Height;
+                        // Stored as applied so the next comparison with Height matches the value
+                        // just applied.
+                        m_LastWidth = this.Width;
+                        m_LastHeight = this.Height;
                     }
                     break;
             }
@@ -295,6 +295,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             this.MouseEnter -= this.MeetingRoomWindow_MouseEnter;
 
             this.Closed -= this.MeetingRoomWindow_Closed;
+            UiManager.Instance.CloseTdWindowEvent -= this.CloseTdWindow;
             UiManager.Instance.Current3dWindow = null;
         }
 
@@ -433,11 +434,11 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
         private void GetSize()
         {
             double _dpiscale = 1.0;
-            // The composition target is fetched but the scale stays 1.0, so sizes are in
-            // device-independent units.
+            // The composition target gives the display scale, so sizes are in device pixels.
             HwndTarget hwdtgt = PresentationSource.FromVisual(this).CompositionTarget as HwndTarget;
             if (hwdtgt != null)
             {
+                _dpiscale = hwdtgt.TransformToDevice.M11;
             }
             //宽度
             this.surfWidth = (int)((this.MainGrid.ActualWidth < 0) ? 10 : Math.Ceiling((this.MainGrid.ActualWidth * _dpiscale)));
@@ -487,10 +488,10 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
         public static bool IsCapsLockOn()
         {
             // GetKeyboardState fills 256 virtual-key entries; 0x14 is VK_CAPITAL and its low bit
-            // is the toggle state, so only an exact 1 counts as on.
+            // is the toggle state (the high bit is set while the key is held).
             var keyStates = new byte[256];
             GetKeyboardState(keyStates);
-            return (keyStates[0x14] == 1);
+            return ((keyStates[0x14] & 1) == 1);
         }
     }
 }

@@ -115,7 +115,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                                             List<string> listid = new List<string>();
                                             listid.Add(select.memberId);
                                           List<PhoneBookDetailInfo> pdi=  PhoneBookFunc.Instance.GetPhoneBookDetailList(listid)?.Body;
-                                            if (pdi != null)
+                                            if (pdi != null && pdi.Count > 0)
                                                 su.Vm.Name = pdi.First().realName;
 
                                         }
