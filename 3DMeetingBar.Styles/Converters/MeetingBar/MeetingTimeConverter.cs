@@ -25,19 +25,19 @@ namespace _3DMeetingBar.Styles.Converters.MeetingBar
                 // Values outside the Int16 range throw, and the catch below turns that into the
                 // error text.
                 int Lenth = System.Convert.ToInt16(values[1]);
-                DateTime time2 = time.AddMinutes(Lenth);
+                DateTime endTime = time.AddMinutes(Lenth);
                 result = time.ToString("MM/dd") + " " + ToWeek(time.DayOfWeek) + " " + time.ToString("HH:mm") + "-";
                 // Only the date parts are compared, so a meeting that ends after midnight shows
                 // both dates. For example, 03/05 23:30 with 60 minutes becomes "03/05 周二 23:30-
                 // 03/06 周三 00:30".
-                if(time.ToShortDateString()==time2.ToShortDateString())
+                if(time.ToShortDateString()==endTime.ToShortDateString())
                 {
-                    result += time2.ToString("HH:mm");
+                    result += endTime.ToString("HH:mm");
                 }
                 else
                 {
                     // The leading space separates the dash from the second date.
-                    result += $" {time2.ToString("MM/dd")} {ToWeek(time2.DayOfWeek)} {time2.ToString("HH:mm")}";
+                    result += $" {endTime.ToString("MM/dd")} {ToWeek(endTime.DayOfWeek)} {endTime.ToString("HH:mm")}";
                 }
             }
             catch
