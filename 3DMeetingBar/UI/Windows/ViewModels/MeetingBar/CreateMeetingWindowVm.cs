@@ -102,10 +102,10 @@ namespace _3DMeetingBar.UI.Windows.ViewModels.MeetingBar
         /// <summary>
         /// 预约会议(带场景和座位)
         /// </summary>
-        internal string CreateMeeting(CreateMeetingRequest r, out string meetingId)
+        internal string CreateMeeting(CreateMeetingRequest request, out string meetingId)
         {
             meetingId = null;
-            var reply = MeetingBarFunc.Instance.CreateMeeting_V2(r);
+            var reply = MeetingBarFunc.Instance.CreateMeeting_V2(request);
             var error = ReplyError(reply);
             if (error == null && reply.Body != null)
             {
