@@ -239,8 +239,8 @@ namespace _3DMeetingBar.Tests
             string id = Create(-1);
             ServicesManagers.memberKey = null;
 
-            Assert.Null(new MeetingBarUcVm(() => { }, () => { }, () => { }).GetMeetingKey(id, out string roomId));
-            Assert.False(string.IsNullOrEmpty(roomId));
+            Assert.Null(new MeetingBarUcVm(() => { }, () => { }, () => { }).GetMeetingKey(id, out string roomKey));
+            Assert.False(string.IsNullOrEmpty(roomKey));
             Assert.False(string.IsNullOrEmpty(ServicesManagers.memberKey));
         }
 
@@ -300,8 +300,8 @@ namespace _3DMeetingBar.Tests
 
             Assert.Equal("操作失败", vm.CancelMeeting(running));
             Assert.Equal("1", CachedStatus(running));
-            Assert.Equal("未到会议时间,您可以在会议开始后进入会场!", vm.GetMeetingKey(future, out string roomId));
-            Assert.Null(roomId);
+            Assert.Equal("未到会议时间,您可以在会议开始后进入会场!", vm.GetMeetingKey(future, out string roomKey));
+            Assert.Null(roomKey);
             Assert.Null(vm.StopMeeting(running));
             Assert.Equal("该会议已结束!", vm.StopMeeting(running));
             Assert.Equal("该会议不存在!", new MeetingBarUcVm(() => { }, () => { }, () => { }).DeleteMeeting("no-such-meeting"));

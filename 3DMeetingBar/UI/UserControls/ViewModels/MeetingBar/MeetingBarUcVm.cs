@@ -170,14 +170,14 @@ namespace _3DMeetingBar.UI.UserControls.ViewModels.MeetingBar
         /// <summary>
         /// 获取进入会议的会议室key, 同时保存成员key
         /// </summary>
-        internal string GetMeetingKey(string meetingId, out string roomId)
+        internal string GetMeetingKey(string meetingId, out string roomKey)
         {
-            roomId = null;
+            roomKey = null;
             var reply = MeetingBarFunc.Instance.GetMeetingKey(meetingId);
             var error = ReplyError(reply);
             if (error == null && reply.Body != null)
             {
-                roomId = reply.Body.meetingKey;
+                roomKey = reply.Body.meetingKey;
                 ServicesManagers.memberKey = reply.Body.memberKey;
             }
             return error;

@@ -339,14 +339,14 @@ namespace _3DMeetingBar.UI.Windows.ViewModels.MeetingBar
         /// <summary>
         /// 获取进入会议的会议室key, 同时保存成员key
         /// </summary>
-        internal string GetMeetingKey(string id, out string roomId)
+        internal string GetMeetingKey(string id, out string roomKey)
         {
-            roomId = null;
+            roomKey = null;
             var reply = MeetingBarFunc.Instance.GetMeetingKey(id);
             var error = ReplyError(reply);
             if (error == null && reply.Body != null)
             {
-                roomId = reply.Body.meetingKey;
+                roomKey = reply.Body.meetingKey;
                 ServicesManagers.memberKey = reply.Body.memberKey;
             }
             return error;
