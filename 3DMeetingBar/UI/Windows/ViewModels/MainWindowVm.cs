@@ -38,14 +38,14 @@ namespace _3DMeetingBar.UI.Windows.ViewModels
             set { isLogin = value; OnPropertyChanged("IsLogin"); }
         }
 
-        private bool isBakcVisibility;
+        private bool isBackVisibility;
         /// <summary>
         /// 标题后退按钮
         /// </summary>
         public bool IsBakcVisibility
         {
-            get { return isBakcVisibility; }
-            set { isBakcVisibility = value; OnPropertyChanged("IsBakcVisibility"); }
+            get { return isBackVisibility; }
+            set { isBackVisibility = value; OnPropertyChanged("IsBakcVisibility"); }
         }
 
         private string maxButtonIcon;
