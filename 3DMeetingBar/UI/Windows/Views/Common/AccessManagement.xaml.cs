@@ -70,14 +70,14 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
            {
                if (Vm.CurrentItem.IsCreate)
                {
-                   AttornUc su = new AttornUc();
-                   if (su.Init(false))
+                   AttornUc attornUc = new AttornUc();
+                   if (attornUc.Init(false))
                    {
-                       su.AttornEvent -= AttornFunc;
-                       su.AttornEvent += AttornFunc;
-                       su.Title = string.Format("转让管理权限({0})", Vm.CurrentItem.name);
-                       su.Owner = MainWindow.Instance;
-                       su.ShowDialog();
+                       attornUc.AttornEvent -= AttornFunc;
+                       attornUc.AttornEvent += AttornFunc;
+                       attornUc.Title = string.Format("转让管理权限({0})", Vm.CurrentItem.name);
+                       attornUc.Owner = MainWindow.Instance;
+                       attornUc.ShowDialog();
                    }
 
                }
@@ -100,14 +100,14 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
                     MessageBoxResult result = MessageBox.Show("您当前是公司管理员，请先转让公司管理员权限。", "提示", MessageBoxButton.YesNo);
                     if (result == MessageBoxResult.Yes)
                     {
-                        AttornUc su = new AttornUc();
-                        if (su.Init(true))
+                        AttornUc attornUc = new AttornUc();
+                        if (attornUc.Init(true))
                         {
-                            su.AttornEvent -= AttornFunc;
-                            su.AttornEvent += AttornFunc;
-                            su.Title = string.Format("转让管理权限({0})", Vm.CurrentItem.name);
-                            su.Owner = MainWindow.Instance;
-                            su.ShowDialog();
+                            attornUc.AttornEvent -= AttornFunc;
+                            attornUc.AttornEvent += AttornFunc;
+                            attornUc.Title = string.Format("转让管理权限({0})", Vm.CurrentItem.name);
+                            attornUc.Owner = MainWindow.Instance;
+                            attornUc.ShowDialog();
                         }
                     }
 
