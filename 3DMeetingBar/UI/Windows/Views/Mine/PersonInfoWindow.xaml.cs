@@ -168,17 +168,17 @@ namespace _3DMeetingBar.UI.Windows.Views.Mine
                 }
                 // The file name is built from a seconds-resolution timestamp plus the source
                 // extension. Two picks in the same second share one path.
-                string sv = AppDomain.CurrentDomain.BaseDirectory + "img_temp" + Path.DirectorySeparatorChar +
+                string cutImgPath = AppDomain.CurrentDomain.BaseDirectory + "img_temp" + Path.DirectorySeparatorChar +
                             DateTime.Now.ToString("yyyyMMddHHmmss") + Path.GetExtension(imgPath);
-                // The ImageWindow arguments 1, 1 and sv request the 1:1 crop and the output
-                // path. The file at sv is only read after the crop window returns true.
-                ImageWindow imageWindow = new ImageWindow(imgPath, 1, 1, sv);
+                // The ImageWindow arguments 1, 1 and cutImgPath request the 1:1 crop and the output
+                // path. The file at cutImgPath is only read after the crop window returns true.
+                ImageWindow imageWindow = new ImageWindow(imgPath, 1, 1, cutImgPath);
                 if (imageWindow.ShowDialog() == true)
                 {
-                    FileInfo f = new FileInfo(sv);
+                    FileInfo cutFile = new FileInfo(cutImgPath);
                     // The limit applies to the cropped output file, not the picked source:
                     // 1024 * 1024 * 10 = 10,485,760 bytes.
-                    if (f.Length > 1024 * 1024 * 10)
+                    if (cutFile.Length > 1024 * 1024 * 10)
                     {
                         MessageBox.MessageBox.Show("图片不能大于10MB。", "提示");
                         return;
@@ -187,7 +187,7 @@ namespace _3DMeetingBar.UI.Windows.Views.Mine
                     // Image.FromFile keeps the file open until Dispose. Every path below
                     // disposes before returning, so the file is released before it is
                     // uploaded.
-                    Image image = Image.FromFile(sv);
+                    Image image = Image.FromFile(cutImgPath);
                     // Integer division is used here. For example, 300x300 gives 1, while
                     // 200x400 gives 0 and is rejected.
                     if (image.Size.Width / image.Size.Height != 1)
@@ -200,7 +200,7 @@ namespace _3DMeetingBar.UI.Windows.Views.Mine
                     image.Dispose();
                     // A null result means success. Any other string is an error text to show
                     // to the user.
-                    string re = Vm.UpdateHeadImg(sv);
+                    string re = Vm.UpdateHeadImg(cutImgPath);
                     if (re != null)
                     {
                         MessageBox.MessageBox.Show(re, "提示");
@@ -209,7 +209,7 @@ namespace _3DMeetingBar.UI.Windows.Views.Mine
                     {
                         // Type "1" tells ChangeInfoEvent listeners that the value is the local
                         // avatar path.
-                        ChangeInfoFunc("1", sv);
+                        ChangeInfoFunc("1", cutImgPath);
                     }
                 }
             }
