@@ -200,10 +200,10 @@ namespace _3DMeetingBar.UI.Windows.Views.Mine
                     image.Dispose();
                     // A null result means success. Any other string is an error text to show
                     // to the user.
-                    string re = Vm.UpdateHeadImg(cutImgPath);
-                    if (re != null)
+                    string error = Vm.UpdateHeadImg(cutImgPath);
+                    if (error != null)
                     {
-                        MessageBox.MessageBox.Show(re, "提示");
+                        MessageBox.MessageBox.Show(error, "提示");
                     }
                     else
                     {
@@ -247,10 +247,10 @@ namespace _3DMeetingBar.UI.Windows.Views.Mine
             if (PositionTextBox.Text == Vm.Position || string.IsNullOrWhiteSpace(PositionTextBox.Text)) return;
 
             // Null arguments leave those fields unchanged; only the position is sent.
-            string re = Vm.UpdateUserInfo(null, PositionTextBox.Text.Trim(), null);
-            if (re != null)
+            string error = Vm.UpdateUserInfo(null, PositionTextBox.Text.Trim(), null);
+            if (error != null)
             {
-                MessageBox.MessageBox.Show(re, "提示");
+                MessageBox.MessageBox.Show(error, "提示");
             }
         }
 
@@ -277,10 +277,10 @@ namespace _3DMeetingBar.UI.Windows.Views.Mine
             // Blank names are discarded instead of being sent.
             if (NameTextBox.Text == Vm.Name || string.IsNullOrWhiteSpace(NameTextBox.Text)) return;
 
-            string re = Vm.UpdateUserInfo(NameTextBox.Text.Trim(), null, null);
-            if (re != null)
+            string error = Vm.UpdateUserInfo(NameTextBox.Text.Trim(), null, null);
+            if (error != null)
             {
-                MessageBox.MessageBox.Show(re, "提示");
+                MessageBox.MessageBox.Show(error, "提示");
             }
             else
             {
@@ -307,10 +307,10 @@ namespace _3DMeetingBar.UI.Windows.Views.Mine
                 // stays open.
                 if (NameTextBox.Text == Vm.Name || string.IsNullOrWhiteSpace(NameTextBox.Text)) return;
 
-                string re = Vm.UpdateUserInfo(NameTextBox.Text.Trim(), null, null);
-                if (re != null)
+                string error = Vm.UpdateUserInfo(NameTextBox.Text.Trim(), null, null);
+                if (error != null)
                 {
-                    MessageBox.MessageBox.Show(re, "提示");
+                    MessageBox.MessageBox.Show(error, "提示");
                     return;
                 }
                 else
@@ -325,10 +325,10 @@ namespace _3DMeetingBar.UI.Windows.Views.Mine
 
                 if (PositionTextBox.Text == Vm.Position || string.IsNullOrWhiteSpace(PositionTextBox.Text)) return;
 
-                string re = Vm.UpdateUserInfo(null, PositionTextBox.Text.Trim(), null);
-                if (re != null)
+                string error = Vm.UpdateUserInfo(null, PositionTextBox.Text.Trim(), null);
+                if (error != null)
                 {
-                    MessageBox.MessageBox.Show(re, "提示");
+                    MessageBox.MessageBox.Show(error, "提示");
                 }
             }
 
@@ -341,15 +341,15 @@ namespace _3DMeetingBar.UI.Windows.Views.Mine
         /// <param name="e"></param>
         private void Enter3DButton_OnClick(object sender, RoutedEventArgs e)
         {
-            string re = Vm.GetMemberKey();
+            string error = Vm.GetMemberKey();
 
-            if (re == null)
+            if (error == null)
             {
                 UiManager.Instance.Open3dWindow(TdWindowType.SetTdImage, ServicesManagers.memberKey, null, null);
             }
             else
             {
-                MessageBox.MessageBox.Show(re, "提示");
+                MessageBox.MessageBox.Show(error, "提示");
             }
         }
 
