@@ -391,9 +391,9 @@ namespace _3DMeetingBar.UI.Windows.Views.Mine
         /// </summary>
         internal event ChangeInfoEventHandler ChangeInfoEvent;
 
-        private void ChangeInfoFunc(string trpe, string value)
+        private void ChangeInfoFunc(string type, string value)
         {
-            ChangeInfoEvent?.Invoke(trpe, value);
+            ChangeInfoEvent?.Invoke(type, value);
         }
         internal delegate void UpdateMobileEventHandler();
 
