@@ -50,8 +50,7 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
         /// <param name="e"></param>
         void CameraWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            bool setResult = Vm.SetCamera();
-            if (!setResult)
+            if (!Vm.SetCamera())
             {
                 MessageBox.Show("没有摄像头，无法拍照。", "提示");
                 this.Close();

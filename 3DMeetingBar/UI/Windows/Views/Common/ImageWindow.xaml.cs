@@ -905,9 +905,7 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
             }
 
             // "f0" rounds to a whole percent, so 1.234 shows as "123".
-            var str = (result * 100).ToString("f0");
-
-            return str;
+            return (result * 100).ToString("f0");
         }
     }
 }
