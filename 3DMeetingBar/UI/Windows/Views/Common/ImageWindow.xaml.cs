@@ -94,9 +94,9 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
                     Vm.ViewImgWidth = 500;
                     Vm.ViewImgHeight = (int)(500 * bmp.Height / (bmp.Width * 1.0));
 
-                    var beShowImage2 = ChangeImgSize(bmp, bmp.Width, bmp.Height);
-                    var imageSource = ConvertDrawingToControl(beShowImage2);
-                    beShowImage2.Dispose();
+                    var imageCopy = ChangeImgSize(bmp, bmp.Width, bmp.Height);
+                    var imageSource = ConvertDrawingToControl(imageCopy);
+                    imageCopy.Dispose();
                     // A null BitmapSource ends the dialog with a message, and the image is
                     // disposed before Close.
                     if (imageSource == null)
@@ -132,9 +132,9 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
                     Vm.ViewImgWidth = (int)(500 * bmp.Width / (bmp.Height * 1.0));
                     Vm.ViewImgHeight = 500;
 
-                    var beShowImage2 = ChangeImgSize(bmp, bmp.Width, bmp.Height);
-                    var imageSource = ConvertDrawingToControl(beShowImage2);
-                    beShowImage2.Dispose();
+                    var imageCopy = ChangeImgSize(bmp, bmp.Width, bmp.Height);
+                    var imageSource = ConvertDrawingToControl(imageCopy);
+                    imageCopy.Dispose();
                     if (imageSource == null)
                     {
                         MessageBox.Show("不支持的图片格式。", "提示");
@@ -871,9 +871,9 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
                 return 1;
             }
 
-            var str = (string)value;
+            var text = (string)value;
             double result;
-            if (!Double.TryParse(str, out result))
+            if (!Double.TryParse(text, out result))
             {
                 return 1;
             }
