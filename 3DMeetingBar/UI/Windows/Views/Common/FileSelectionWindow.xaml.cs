@@ -68,8 +68,8 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
 
         private void Grid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            Grid g = sender as Grid;
-            foreach (UIElement item in g.Children)
+            Grid grid = sender as Grid;
+            foreach (UIElement item in grid.Children)
             {
                 if (item is CheckBox)
                 {
