@@ -140,17 +140,17 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
                     // The default name is cut to 8 characters. For example, "Alice、Bobby" (11)
                     // becomes "Alice、Bo".
                     if (groupName.Length > 8) groupName = groupName.Substring(0, 8);
-                    string reuslt = Vm.CreateGroup(groupName, pParticipantIds);
+                    string result = Vm.CreateGroup(groupName, pParticipantIds);
                     // A null or empty result means success. Setting DialogResult closes the dialog
                     // and ends ShowDialog in AddGroupButton_OnClick.
-                    if (string.IsNullOrEmpty(reuslt))
+                    if (string.IsNullOrEmpty(result))
                     {
                         CreateGroupWindow.Instance.DialogResult = true;
                         CreateGroupWindow.Instance.SelectedEvent -= PersonSelectedFunc;
                     }
                     else
                     {
-                        MessageBox.Show(reuslt, "提示");
+                        MessageBox.Show(result, "提示");
                     }
                 }
                 else
@@ -229,9 +229,9 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
         {
             var mItem = sender as System.Windows.Controls.MenuItem;
             string groupId = mItem.Tag.ToString();
-            string reuslt = Vm.DeleteGroup(groupId);
+            string result = Vm.DeleteGroup(groupId);
             // Only null counts as success here. An empty string would be shown as a message.
-            if (reuslt == null)
+            if (result == null)
             {
                 // The current item is cleared before reloading, so an empty list leaves nothing
                 // selected.
@@ -241,7 +241,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
             }
             else
             {
-                MessageBox.Show(reuslt, "提示");
+                MessageBox.Show(result, "提示");
             }
         }
 
@@ -317,14 +317,14 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
         {
             // GetVersion decides whether the group list is fetched again. Company info is fetched
             // on every refresh regardless.
-            bool flag = Vm.GetVersion();
+            bool versionChanged = Vm.GetVersion();
             // Removing and re-adding keeps a single BackEvent subscription across repeated Init
             // calls.
             Vm.BackEvent -= GoBackFunc;
             Vm.BackEvent += GoBackFunc;
             if (IsRefurbish)
             {
-                if (flag)
+                if (versionChanged)
                 {
                     // The old member view is removed before the spinner starts, so stale members
                     // are not shown during loading.
@@ -495,9 +495,9 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
         /// </summary>
         private void DeleteComMenuItem_OnClick(object sender, RoutedEventArgs e)
         {
-            string reuslt = Vm.DeleteCompanyCustemization();
+            string result = Vm.DeleteCompanyCustemization();
             // As with group deletion, only null means success.
-            if (reuslt == null)
+            if (result == null)
             {
                 if (Vm.SearchListSource == null || Vm.SearchListSource.Count == 0) Vm.CurrentItem = null;
                 Init(true);
@@ -506,7 +506,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
             }
             else
             {
-                MessageBox.Show(reuslt, "提示");
+                MessageBox.Show(result, "提示");
             }
         }
 
