@@ -69,7 +69,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
             // Passing true for handledEventsToo makes the outer ScrollViewer still get wheel
             // events that the inner ListView has already marked handled, so the list scrolls as a
             // whole.
-            ListScrollViewer.AddHandler(ScrollViewer.MouseWheelEvent, new MouseWheelEventHandler(treeview_MouseWheel), true);
+            ListScrollViewer.AddHandler(ScrollViewer.MouseWheelEvent, new MouseWheelEventHandler(List_MouseWheel), true);
             // Removing each handler before adding it keeps a second construction from subscribing
             // twice and running every handler twice.
             MainWindow.Instance.MainMenuChangedEvent -= MainMenuChaned;
@@ -398,7 +398,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
         /// <summary>
         /// 鼠标滚轮
         /// </summary>
-        private void treeview_MouseWheel(object sender, MouseWheelEventArgs e)
+        private void List_MouseWheel(object sender, MouseWheelEventArgs e)
         {
             try
             {
@@ -422,7 +422,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
             }
         }
 
-        private void GetCuurentItem()
+        private void GetCurrentItem()
         {
             GroupItem item = Vm.CurrentItem;
             if (item != null && GroupMembersUc.Instance.Init(item.id, item.name, false))
