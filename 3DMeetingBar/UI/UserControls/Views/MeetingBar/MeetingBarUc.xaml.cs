@@ -116,8 +116,8 @@ namespace _3DMeetingBar.UI.UserControls.Views.MeetingBar
             string RoomId;
             // A null return means success, with RoomId filled in; anything else is a message to
             // show the user.
-            var num = Vm.GetMeetingKey(meetingId,out RoomId);
-            if (num == null)
+            var error = Vm.GetMeetingKey(meetingId,out RoomId);
+            if (error == null)
             {
                 if (!string.IsNullOrWhiteSpace(RoomId))
                 {
@@ -130,7 +130,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.MeetingBar
             }
             else
             {
-                MessageBox.Show(num,"提示");
+                MessageBox.Show(error,"提示");
             }
         }
         /// <summary>
@@ -163,12 +163,12 @@ namespace _3DMeetingBar.UI.UserControls.Views.MeetingBar
         }
 
         /// <summary>
-        /// Only a true flag reloads. The timer is stopped here and restarted through the TimerStart
+        /// Only a true isRefurbish reloads. The timer is stopped here and restarted through the TimerStart
         /// callback handed to the view model.
         /// </summary>
-        internal void Init(bool flag = false)
+        internal void Init(bool isRefurbish = false)
         {
-            if (flag)
+            if (isRefurbish)
             {
                 Vm.GetMeetingList();
                 MeetingStatusTimer.Stop();
@@ -289,10 +289,10 @@ namespace _3DMeetingBar.UI.UserControls.Views.MeetingBar
                 }
             }
             
-            var rets = Vm.DeleteMeeting(meetingItem.MeetingId);
+            var error = Vm.DeleteMeeting(meetingItem.MeetingId);
             // A null return means the delete succeeded. The item is removed locally without
             // reloading the list, and the empty-state panel follows the list.
-            if (rets == null)
+            if (error == null)
             {
                 if (Vm.MeetingListSource != null && Vm.MeetingListSource.Count > 0)
                     Vm.MeetingListSource.Remove(meetingItem);
@@ -300,7 +300,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.MeetingBar
             }
             else
             {
-                MessageBox.Show(rets,"提示");
+                MessageBox.Show(error,"提示");
             }
         }
     }
