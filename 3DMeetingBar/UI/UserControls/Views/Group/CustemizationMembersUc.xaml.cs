@@ -77,10 +77,10 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
                 string id = ((Button)sender).Tag.ToString();
                 // DeleteMember returns null on success and a message to show otherwise; the same
                 // convention holds for AddMember and UpdateHeadImg.
-                string isSuccess = Vm.DeleteMember(Vm.GroupId,id);
-                if (isSuccess != null)
+                string error = Vm.DeleteMember(Vm.GroupId,id);
+                if (error != null)
                 {
-                    MessageBox.Show(isSuccess, "提示");
+                    MessageBox.Show(error, "提示");
                 }
 
             }
@@ -238,10 +238,10 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
                     var result = new List<string>(addList.Select(it => it.id));
                     if (result.Count() > 0)
                     {
-                        string isSuccess = Vm.AddMember(Vm.GroupId, result);
-                        if (isSuccess != null)
+                        string error = Vm.AddMember(Vm.GroupId, result);
+                        if (error != null)
                         {
-                            MessageBox.Show(isSuccess, "提示");
+                            MessageBox.Show(error, "提示");
                         }
                     }
                     break;
@@ -268,10 +268,10 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
                 openFileDialog.Multiselect = false;
                 if (openFileDialog.ShowDialog() == true)
                 {
-                    string isSuccess=Vm.UpdateHeadImg(openFileDialog.FileName);
-                    if (isSuccess != null)
+                    string error=Vm.UpdateHeadImg(openFileDialog.FileName);
+                    if (error != null)
                     {
-                        MessageBox.Show(isSuccess, "提示");
+                        MessageBox.Show(error, "提示");
                     }
                     else
                     {
@@ -293,9 +293,9 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
 
         }
 
-        private void ChangeInfoFunc(string trpe,string value)
+        private void ChangeInfoFunc(string type,string value)
         {
-            ChangeInfoEvent?.Invoke(trpe,value);
+            ChangeInfoEvent?.Invoke(type,value);
         }
 
     }
