@@ -88,15 +88,15 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
         {
             // The button's Tag holds the member id, and only that one member is sent for deletion.
             var id = ((Button)sender).Tag.ToString();
-            var data = Vm.DeleteMember(Vm.GroupId, new List<string>()
+            var error = Vm.DeleteMember(Vm.GroupId, new List<string>()
             {
                 id
             });
             // DeleteMember returns null when it succeeds, and otherwise returns a message for the
             // user.
-            if (data != null)
+            if (error != null)
             {
-                MessageBox.Show(data, "提示");
+                MessageBox.Show(error, "提示");
             }
         }
 
@@ -153,23 +153,23 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
 
         private void MemberItem_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            var data = (sender as Grid).Tag as GroupMemberItem;
+            var item = (sender as Grid).Tag as GroupMemberItem;
             // Power tells the kind of list item. "0" opens a member's card. "1" and "11" open the
             // card only for other people. "2" opens the add panel. "3" toggles delete mode.
-            switch (data.Power)
+            switch (item.Power)
             {
                 case "0":
                     {
-                        if (FriendCardsWindow.Instance.Init(data.MemberId, 1))
+                        if (FriendCardsWindow.Instance.Init(item.MemberId, 1))
                             FriendCardsWindow.Instance.ShowDialog();
                     }
                     break;
 
                 case "1":
                     {
-                        if (data.MemberId != ServicesManagers.UserDetail.id)
+                        if (item.MemberId != ServicesManagers.UserDetail.id)
                         {
-                            if (FriendCardsWindow.Instance.Init(data.MemberId, 1))
+                            if (FriendCardsWindow.Instance.Init(item.MemberId, 1))
                                 FriendCardsWindow.Instance.ShowDialog();
                         }
                     }
@@ -205,9 +205,9 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
 
                 case "11":
                     {
-                        if (data.MemberId != ServicesManagers.UserDetail.id)
+                        if (item.MemberId != ServicesManagers.UserDetail.id)
                         {
-                            if (FriendCardsWindow.Instance.Init(data.MemberId, 1))
+                            if (FriendCardsWindow.Instance.Init(item.MemberId, 1))
                                 FriendCardsWindow.Instance.ShowDialog();
                         }
                     }
@@ -259,23 +259,23 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
                     var list = new List<AddPhoneBookItem>(from it in addPhoneBookUc.Vm.AddPhoneBookListSource
                                                           where it.IsSelected && it.isEnable
                                                           select it);
-                    var lists = new List<string>(from it in list
+                    var ids = new List<string>(from it in list
                                                  select it.id);
-                    if (lists.Count() > 0)
+                    if (ids.Count() > 0)
                     {
                         // The limit counts current members plus new ones. For example, 48 + 3 = 51
                         // is refused with nothing added.
-                        if (lists.Count() + Vm.Count > 50)
+                        if (ids.Count() + Vm.Count > 50)
                         {
                             MessageBox.Show("个人群组成员数量最大为50人。", "提示");
                             return;
                         }
                         // AddMember returns null when it succeeds, and otherwise returns an error
                         // text.
-                        var data = Vm.AddMember(Vm.GroupId, lists);
-                        if (data != null)
+                        var error = Vm.AddMember(Vm.GroupId, ids);
+                        if (error != null)
                         {
-                            MessageBox.Show(data, "提示");
+                            MessageBox.Show(error, "提示");
                         }
                     }
                     break;
