@@ -60,20 +60,20 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
         private void ItemBorder_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             var dock = sender as DockPanel;
-            var data = dock.Tag as CompanyItem;
+            var item = dock.Tag as CompanyItem;
             // Clicking a row selects that company item by its id.
-            Vm.Selected(data.id,true);
+            Vm.Selected(item.id,true);
         }
 
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            string data = ((RadioButton)sender).Tag.ToString();
-            Vm.Selected(data,true);
+            string id = ((RadioButton)sender).Tag.ToString();
+            Vm.Selected(id,true);
         }
 
         private void CheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
-            string data = ((RadioButton)sender).Tag.ToString();
+            string id = ((RadioButton)sender).Tag.ToString();
         }
 
         private void ConfirmButton_OnClick(object sender, RoutedEventArgs e)
