@@ -87,8 +87,8 @@ namespace _3DMeetingBar.UI.UserControls.Views.PhoneBook
         #endregion
 
         private void PhoneBookItemBorder_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
-            Label sp = (Label)sender;
-            PhoneBookItem item = sp.Tag as PhoneBookItem;
+            Label label = (Label)sender;
+            PhoneBookItem item = label.Tag as PhoneBookItem;
             // Clicking the item already shown does nothing; the card is only swapped in when Init
             // succeeds.
             if (item == null || Vm.CurrentItem == item) return;
@@ -104,14 +104,14 @@ namespace _3DMeetingBar.UI.UserControls.Views.PhoneBook
             // Only one label is highlighted at a time: the previous one goes back to transparent
             // and the clicked one is tinted.
             if (currentLB != null) {
-                if (!currentLB.Equals(sp)) {
+                if (!currentLB.Equals(label)) {
                     currentLB.Background = Brushes.Transparent;
-                    sp.Background = new SolidColorBrush(Color.FromArgb(255, 242, 243, 248));
-                    currentLB = sp;
+                    label.Background = new SolidColorBrush(Color.FromArgb(255, 242, 243, 248));
+                    currentLB = label;
                 }
             } else {
-                sp.Background = new SolidColorBrush(Color.FromArgb(255, 242, 243, 248));
-                currentLB = sp;
+                label.Background = new SolidColorBrush(Color.FromArgb(255, 242, 243, 248));
+                currentLB = label;
             }
         }
         //按钮触发初始化方法
@@ -122,9 +122,9 @@ namespace _3DMeetingBar.UI.UserControls.Views.PhoneBook
         internal bool Init(bool IsRefurbish = false) {
             // The version check runs on every call, but only a refresh (IsRefurbish) with a true
             // version reloads the list; all other paths return true without reloading.
-            bool version = Vm.GetVersion();
+            bool versionChanged = Vm.GetVersion();
             if (IsRefurbish)
-                if (version) {
+                if (versionChanged) {
                     this.gdDeatil.Children.Clear();
                     this.loadingUc.Start();
                     string res = Vm.GetPhoneBookList();
@@ -187,14 +187,14 @@ namespace _3DMeetingBar.UI.UserControls.Views.PhoneBook
                     PhoneBookItem resultItem = Vm.PhoneBookListSource.First(it => it.id == id);
 
                     resultItem.nickName = value;
-                    string s;
+                    string groupName;
                     if (!string.IsNullOrWhiteSpace(value))
-                        s = value.Substring(0, 1).GetFirstLetter();
+                        groupName = value.Substring(0, 1).GetFirstLetter();
                     else {
-                        s = "#";
+                        groupName = "#";
                     }
 
-                    resultItem.groupName = s;
+                    resultItem.groupName = groupName;
                     break;
                 case "0":
                     Vm.PhoneBookListSource.Remove(Vm.PhoneBookListSource.First(it => it.id == id));
