@@ -264,8 +264,8 @@ namespace _3DMeetingBar.UI.UserControls.Views.Setting
         {
             // The sender is the Label from the item template, and its Tag holds the bound
             // AreaCode; a null Tag would throw on item.code.
-            var border = (Label)sender;
-            var item = border.Tag as AreaCode;
+            var label = (Label)sender;
+            var item = label.Tag as AreaCode;
 
             Vm.CurrentAreaCode = item.code;
             e.Handled = true;
