@@ -61,15 +61,15 @@ namespace _3DMeetingBar.UI.UserControls.Views.Setting
         /// </summary>
         private void ChangePathButton_OnClick(object sender, RoutedEventArgs e)
         {
-            var widgetFbd = new System.Windows.Forms.FolderBrowserDialog();
-            System.Windows.Forms.DialogResult result = widgetFbd.ShowDialog();
+            var folderDialog = new System.Windows.Forms.FolderBrowserDialog();
+            System.Windows.Forms.DialogResult result = folderDialog.ShowDialog();
             // A new dialog is created on each click, so cancelling leaves SelectedPath empty and
             // the saved path unchanged.
-            if (!string.IsNullOrWhiteSpace(widgetFbd.SelectedPath))
+            if (!string.IsNullOrWhiteSpace(folderDialog.SelectedPath))
             {
                 // A trailing backslash is appended so SavePath always ends with a separator. For
                 // example, "D:\Files" is stored as "D:\Files\".
-                settingInfo.SavePath = widgetFbd.SelectedPath + "\\";
+                settingInfo.SavePath = folderDialog.SelectedPath + "\\";
                 SettingHelper.Instance.ModifySettingInfo(settingInfo);
 
                 Vm.FileLocation = settingInfo.SavePath;
