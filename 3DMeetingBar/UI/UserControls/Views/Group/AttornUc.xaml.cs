@@ -86,8 +86,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
                 var nickName = Vm.CompanyListSource.First(it => it.IsSelected).nickName;
                 // The transfer runs only after the user confirms with OK. If the user cancels, no
                 // event is raised, but the window still closes.
-                var data = MessageBox.Show($"确定要将公司会议管理权转让{nickName}吗？", "提示", MessageBoxButton.OKCancel);
-                if (data == MessageBoxResult.OK)
+                if (MessageBox.Show($"确定要将公司会议管理权转让{nickName}吗？", "提示", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                 {
                     string msg = Vm.CompanyTransfer(id);
                     // CompanyTransfer returns null on success, and otherwise returns a message

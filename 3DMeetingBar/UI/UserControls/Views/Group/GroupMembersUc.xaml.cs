@@ -318,8 +318,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
             }
             // At widths below 320 the end value is negative.
             doubleAnimation.To = width - 320;
-            Duration duration = new Duration(span);
-            doubleAnimation.Duration = duration;
+            doubleAnimation.Duration = new Duration(span);
             doubleAnimation.RepeatBehavior = RepeatBehavior.Forever;
             tt.BeginAnimation(TranslateTransform.XProperty, doubleAnimation);
         }

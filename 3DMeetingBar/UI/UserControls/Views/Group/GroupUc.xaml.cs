@@ -97,9 +97,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
             // This limit must match the one in PersonSelectedFunc. Init may return false, and then
             // no dialog is shown.
             int PerMaxNumber = 50;
-            bool b = false;
-            b = CreateGroupWindow.Instance.Init(PerMaxNumber);
-            if (b)
+            if (CreateGroupWindow.Instance.Init(PerMaxNumber))
             {
                 CreateGroupWindow.Instance.SelectedEvent -= PersonSelectedFunc;
                 CreateGroupWindow.Instance.SelectedEvent += PersonSelectedFunc;// 调用子窗口的方法

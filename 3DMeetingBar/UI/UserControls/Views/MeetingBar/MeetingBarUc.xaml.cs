@@ -250,7 +250,7 @@ namespace _3DMeetingBar.UI.UserControls.Views.MeetingBar
         /// </summary>
         private void OptionButton_Click(object sender, RoutedEventArgs e)
         {
-            (sender as DockPanel).ContextMenu.PlacementTarget = (DockPanel) (sender as DockPanel);
+            (sender as DockPanel).ContextMenu.PlacementTarget = sender as DockPanel;
             (sender as DockPanel).ContextMenu.Placement = System.Windows.Controls.Primitives.PlacementMode.Left;
             (sender as DockPanel).ContextMenu.IsOpen = true;
         }
