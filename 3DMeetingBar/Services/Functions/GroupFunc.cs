@@ -104,14 +104,13 @@ namespace _3DMeetingBar.Services.Functions
         }
 
         /// <summary>
-        /// The parameter is named memberIds but fills memberGroupIds, so callers pass group ids and
-        /// get back the members of each group.
+        /// Callers pass group ids and get back the members of each group.
         /// </summary>
-        internal RestRequest<List<GroupMemberListInfo>> GetGroupMemberList(List<string> memberIds)
+        internal RestRequest<List<GroupMemberListInfo>> GetGroupMemberList(List<string> memberGroupIds)
         {
             var req = new GroupMemberListRequest()
             {
-                memberGroupIds = new List<string>(memberIds)
+                memberGroupIds = new List<string>(memberGroupIds)
             };
             return DoPostJson<List<GroupMemberListInfo>>(ServicesManagers.GROUP_MEMBER_LIST_API, req);
         }
@@ -182,11 +181,11 @@ namespace _3DMeetingBar.Services.Functions
         /// <summary>
         /// 获取公司详情
         /// </summary>
-        internal RestRequest<CompanyInfo> GetCompanyInfoByCompanyId(string memberId)
+        internal RestRequest<CompanyInfo> GetCompanyInfoByCompanyId(string companyId)
         {
             var requestParam = new Dictionary<string, string>
             {
-                {"companyId",memberId }
+                {"companyId",companyId }
             };
             return DoGetJson<CompanyInfo>(ServicesManagers.COMPANY_DETAIL_API, requestParam);
         }
