@@ -101,14 +101,14 @@ namespace _3DMeetingBar.Services.Functions
         /// <summary>
         /// 会议室场景修改
         /// </summary>
-        internal RestRequest<string> UpdateRoomScene(string mtID,string scID,string sts)
+        internal RestRequest<string> UpdateRoomScene(string meetingId,string sceneId,string seats)
         {
             var req = new MeetingRoomScenceSeatUpdateRequest();
-            req.meetingId = mtID;
-            req.sceneId = scID;
+            req.meetingId = meetingId;
+            req.sceneId = sceneId;
             // Seats are sent as a single preformatted string, so the caller must build whatever
             // format the server expects.
-            req.seats = sts;
+            req.seats = seats;
             return DoPostJson<string>(ServicesManagers.MEETING_UpdateRoomScene_API, req);
         }
 
