@@ -29,23 +29,23 @@ namespace _3DMeetingBar.Services.Functions
         #region 密码登录
         internal RestRequest<LoginInfo> Login(string areacode, string mobile, string password)
         {
-            var longingrequest = new LoginRequest();
+            var loginRequest = new LoginRequest();
             string bucket = "meetingbar";
-            longingrequest.bucket = bucket;
-            longingrequest.timestamp = TimeUtility.ToAllTicks(DateTime.Now).ToString();    //时间戳
-            longingrequest.areaCode = areacode;          //地区码
-            longingrequest.mobile = mobile;              //账户/手机
-            longingrequest.password = password.GetMd5HashStr();          //密码MD5加密
-            longingrequest.device = "windows";            //机型
-            longingrequest.deviceId = "123456";  //设备型号
-            longingrequest.deviceType = "pc";
-            longingrequest.versionId = "2.0";             //API 接口版本控制
+            loginRequest.bucket = bucket;
+            loginRequest.timestamp = TimeUtility.ToAllTicks(DateTime.Now).ToString();    //时间戳
+            loginRequest.areaCode = areacode;          //地区码
+            loginRequest.mobile = mobile;              //账户/手机
+            loginRequest.password = password.GetMd5HashStr();          //密码MD5加密
+            loginRequest.device = "windows";            //机型
+            loginRequest.deviceId = "123456";  //设备型号
+            loginRequest.deviceType = "pc";
+            loginRequest.versionId = "2.0";             //API 接口版本控制
 
-            string str = (longingrequest.bucket + longingrequest.timestamp + longingrequest.mobile + longingrequest.password + longingrequest.device + longingrequest.deviceId + longingrequest.versionId + "SIGN_SALT_PLACEHOLDER");
-            string signature = str.GetMd5HashStr();
-            longingrequest.signature = signature;
+            string signText = (loginRequest.bucket + loginRequest.timestamp + loginRequest.mobile + loginRequest.password + loginRequest.device + loginRequest.deviceId + loginRequest.versionId + "SIGN_SALT_PLACEHOLDER");
+            string signature = signText.GetMd5HashStr();
+            loginRequest.signature = signature;
 
-            return DoPostJson<LoginInfo>(ServicesManagers.LOGIN_API_V2, longingrequest, false);
+            return DoPostJson<LoginInfo>(ServicesManagers.LOGIN_API_V2, loginRequest, false);
         }
         #endregion
 
@@ -155,8 +155,8 @@ namespace _3DMeetingBar.Services.Functions
 
             wxLoginRequest.name = nickname;
             wxLoginRequest.headImg = headimgurl;
-            string str = (wxLoginRequest.bucket + wxLoginRequest.timestamp + wxLoginRequest.unionId + wxLoginRequest.device + wxLoginRequest.deviceId + wxLoginRequest.versionId + "SIGN_SALT_PLACEHOLDER");
-            string signature = str.GetMd5HashStr();
+            string signText = (wxLoginRequest.bucket + wxLoginRequest.timestamp + wxLoginRequest.unionId + wxLoginRequest.device + wxLoginRequest.deviceId + wxLoginRequest.versionId + "SIGN_SALT_PLACEHOLDER");
+            string signature = signText.GetMd5HashStr();
             wxLoginRequest.signature = signature;
 
             return DoPostJson<LoginInfo>(ServicesManagers.WX_LOGIN_API, wxLoginRequest, false);
