@@ -30,8 +30,7 @@ namespace _3DMeetingBar.Services.Functions
         internal RestRequest<LoginInfo> Login(string areacode, string mobile, string password)
         {
             var loginRequest = new LoginRequest();
-            string bucket = "meetingbar";
-            loginRequest.bucket = bucket;
+            loginRequest.bucket = "meetingbar";
             loginRequest.timestamp = TimeUtility.ToAllTicks(DateTime.Now).ToString();    //时间戳
             loginRequest.areaCode = areacode;          //地区码
             loginRequest.mobile = mobile;              //账户/手机
@@ -42,8 +41,7 @@ namespace _3DMeetingBar.Services.Functions
             loginRequest.versionId = "2.0";             //API 接口版本控制
 
             string signText = (loginRequest.bucket + loginRequest.timestamp + loginRequest.mobile + loginRequest.password + loginRequest.device + loginRequest.deviceId + loginRequest.versionId + "SIGN_SALT_PLACEHOLDER");
-            string signature = signText.GetMd5HashStr();
-            loginRequest.signature = signature;
+            loginRequest.signature = signText.GetMd5HashStr();
 
             return DoPostJson<LoginInfo>(ServicesManagers.LOGIN_API_V2, loginRequest, false);
         }
@@ -144,9 +142,8 @@ namespace _3DMeetingBar.Services.Functions
         internal RestRequest<LoginInfo> WeChatLogin(string unionId, string nickname, string headimgurl)
         {
             var wxLoginRequest = new WeChatLoginRequest();
-            string bucket = "meetingbar"; 
             wxLoginRequest.unionId = unionId;
-            wxLoginRequest.bucket = bucket;
+            wxLoginRequest.bucket = "meetingbar";
             wxLoginRequest.timestamp = TimeUtility.ToAllTicks(DateTime.Now).ToString();    //时间戳
             wxLoginRequest.device = "windows";            //机型
             wxLoginRequest.deviceId = "123456";
@@ -156,8 +153,7 @@ namespace _3DMeetingBar.Services.Functions
             wxLoginRequest.name = nickname;
             wxLoginRequest.headImg = headimgurl;
             string signText = (wxLoginRequest.bucket + wxLoginRequest.timestamp + wxLoginRequest.unionId + wxLoginRequest.device + wxLoginRequest.deviceId + wxLoginRequest.versionId + "SIGN_SALT_PLACEHOLDER");
-            string signature = signText.GetMd5HashStr();
-            wxLoginRequest.signature = signature;
+            wxLoginRequest.signature = signText.GetMd5HashStr();
 
             return DoPostJson<LoginInfo>(ServicesManagers.WX_LOGIN_API, wxLoginRequest, false);
         }
@@ -212,14 +208,12 @@ namespace _3DMeetingBar.Services.Functions
         #region file/headImage   修改头像
         internal RestRequest<List<FileDetailInfo>> UpdateHeadImg(string filePath)
         {
-            var result = UpdateFile<List<FileDetailInfo>>(ServicesManagers.UPDATE_HEADIMG_API + string.Format("?modelType={0}", FileSourceType.headImg.ToString()), filePath);
-            return result;
+            return UpdateFile<List<FileDetailInfo>>(ServicesManagers.UPDATE_HEADIMG_API + string.Format("?modelType={0}", FileSourceType.headImg.ToString()), filePath);
         }
 
         internal RestRequest<List<FileDetailInfo>> UpdateMeetingImg(string filePath)
         {
-            var result = UpdateFile<List<FileDetailInfo>>(ServicesManagers.UPDATE_HEADIMG_API + string.Format("?modelType={0}", FileSourceType.normal.ToString()), filePath);
-            return result;
+            return UpdateFile<List<FileDetailInfo>>(ServicesManagers.UPDATE_HEADIMG_API + string.Format("?modelType={0}", FileSourceType.normal.ToString()), filePath);
         }
         #endregion
 
