@@ -49,20 +49,17 @@ namespace _3DMeetingBar.Services.Functions
         /// <returns></returns>
         internal RestRequest<List<UploadInfo>> UploadFile(string filePath)
         {
-            var result = UpdateFile<List<UploadInfo>>(ServicesManagers.FILE_UPLOAD_API + string.Format("?modelType={0}", FileSourceType.member.ToString()), filePath);
-            return result;
+            return UpdateFile<List<UploadInfo>>(ServicesManagers.FILE_UPLOAD_API + string.Format("?modelType={0}", FileSourceType.member.ToString()), filePath);
         }
 
         internal bool UploadFileAsync(string filePath, RequestEventHandler callBack)
         {
-            var result = UpdateFileAsync<List<UploadInfo>>(ServicesManagers.FILE_UPLOAD_API + string.Format("?modelType={0}", FileSourceType.member.ToString()), filePath, callBack);
-            return result;
+            return UpdateFileAsync<List<UploadInfo>>(ServicesManagers.FILE_UPLOAD_API + string.Format("?modelType={0}", FileSourceType.member.ToString()), filePath, callBack);
         }
 
         internal RestRequestAsyncHandle UploadAsync(string filePath, RequestEventHandler callBack)
         {
-            var result = UpdateAsync<List<UploadInfo>>(ServicesManagers.FILE_UPLOAD_API + string.Format("?modelType={0}", FileSourceType.member.ToString()), filePath, callBack,true);
-            return result;
+            return UpdateAsync<List<UploadInfo>>(ServicesManagers.FILE_UPLOAD_API + string.Format("?modelType={0}", FileSourceType.member.ToString()), filePath, callBack,true);
         }
         #endregion
 
@@ -75,8 +72,7 @@ namespace _3DMeetingBar.Services.Functions
         {
             var idRequest = new IdRequest();
             idRequest.id = fileId;
-            var result = DoPostJson<string>(ServicesManagers.FILE_DELETE_API, idRequest);
-            return result;
+            return DoPostJson<string>(ServicesManagers.FILE_DELETE_API, idRequest);
         }
         #endregion
 
@@ -91,8 +87,7 @@ namespace _3DMeetingBar.Services.Functions
             var request = new RenameFileRequest();
             request.id = fileId;
             request.newFileName = newName;
-            var result = DoPostJson<string>(ServicesManagers.FILE_RENAME_API, request);
-            return result;
+            return DoPostJson<string>(ServicesManagers.FILE_RENAME_API, request);
         }
         #endregion
 
@@ -105,8 +100,7 @@ namespace _3DMeetingBar.Services.Functions
         {
             var postData = new Dictionary<string, string>();
             postData.Add("id", fileId);
-            var result = DoGetJson<FileDetailInfo>(ServicesManagers.FILE_DETAIL_API, postData);
-            return result;
+            return DoGetJson<FileDetailInfo>(ServicesManagers.FILE_DETAIL_API, postData);
         }
         #endregion
 
