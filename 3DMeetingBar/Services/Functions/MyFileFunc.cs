@@ -140,12 +140,12 @@ namespace _3DMeetingBar.Services.Functions
                     using (FileStream fs = new FileStream(FileName, FileMode.Create))
                     {
                         // open the response stream and start reading
-                        using (Stream str = response.GetResponseStream())
+                        using (Stream responseStream = response.GetResponseStream())
                         {
                             while (IsDownloading)
                             {
                                 Byte[] buffer = new Byte[readBytes];
-                                int read = str.Read(buffer, 0, buffer.Length); // read up to readBytes
+                                int read = responseStream.Read(buffer, 0, buffer.Length); // read up to readBytes
                                 if (read > 0)
                                 {
                                     fs.Write(buffer, 0, read);   // write the bytes to the file
@@ -193,12 +193,12 @@ namespace _3DMeetingBar.Services.Functions
                     using (FileStream fs = new FileStream(FileName, FileMode.Create))
                     {
                         // open the response stream and start reading
-                        using (Stream str = response.GetResponseStream())
+                        using (Stream responseStream = response.GetResponseStream())
                         {
                             while (IsDownloading)
                             {
                                 Byte[] buffer = new Byte[readBytes];
-                                int read = str.Read(buffer, 0, buffer.Length); // read up to readBytes
+                                int read = responseStream.Read(buffer, 0, buffer.Length); // read up to readBytes
                                 if (read > 0)
                                 {
                                     fs.Write(buffer, 0, read);   // write the bytes to the file
