@@ -188,7 +188,6 @@ namespace _3DMeetingBar.Services.Functions
         /// <param name="url">地址</param>
         protected RestRequestAsyncHandle DoGetJsonAsync<T>(String url, RequestEventHandler callBack)
         {
-            RestRequest<T> result = null;
             if (IsConnected() && m_Client != null)
             {
                 var request = new RestRequest(url, Method.GET);
@@ -196,7 +195,7 @@ namespace _3DMeetingBar.Services.Functions
                 request.Timeout = 3000;
                 return m_Client.ExecuteAsync(request, (ar) =>
                 {
-                    result = JsonConvert.DeserializeObject<RestRequest<T>>(ar.Content);
+                    RestRequest<T> result = JsonConvert.DeserializeObject<RestRequest<T>>(ar.Content);
 
                     callBack.Invoke(result);
                 });
