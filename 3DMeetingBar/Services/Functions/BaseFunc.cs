@@ -171,8 +171,7 @@ namespace _3DMeetingBar.Services.Functions
                 var request = new RestRequest(url, Method.GET);
                 BuildHead(request);
                 IRestResponse restResponse = m_Client.Execute(request);
-                String content = restResponse.Content;
-                returnValue = JsonConvert.DeserializeObject<RestRequest<T>>(content);
+                returnValue = JsonConvert.DeserializeObject<RestRequest<T>>(restResponse.Content);
             }
             else
             {
@@ -224,8 +223,7 @@ namespace _3DMeetingBar.Services.Functions
                 foreach (var property in bean.GetType().GetProperties())
                     request.AddQueryParameter(property.Name, Convert.ToString(property.GetValue(bean, null)));
                 IRestResponse restResponse = m_Client.Execute(request);
-                String content = restResponse.Content;
-                returnValue = JsonConvert.DeserializeObject<RestRequest<T>>(content);
+                returnValue = JsonConvert.DeserializeObject<RestRequest<T>>(restResponse.Content);
             }
             else
             {
@@ -461,8 +459,7 @@ namespace _3DMeetingBar.Services.Functions
                 }
                 BuildHead(request, makeHead);
                 IRestResponse restResponse = m_Client.Execute(request);
-                String content = restResponse.Content;
-                returnValue = JsonConvert.DeserializeObject<RestRequest<T>>(content);
+                returnValue = JsonConvert.DeserializeObject<RestRequest<T>>(restResponse.Content);
             }
             else
             {
