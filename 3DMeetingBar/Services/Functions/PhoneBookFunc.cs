@@ -67,10 +67,10 @@ namespace _3DMeetingBar.Services.Functions
         /// </summary>
         internal RestRequest<string> DeleteFriend(string areaCode, string mobile)
         {
-            var idRequest = new MobileRequest();
-            idRequest.areaCode = areaCode;
-            idRequest.mobile = mobile;
-            return DoPostJson<string>(ServicesManagers.PHONEBOOK_DELETE_API_V2, idRequest);
+            var request = new MobileRequest();
+            request.areaCode = areaCode;
+            request.mobile = mobile;
+            return DoPostJson<string>(ServicesManagers.PHONEBOOK_DELETE_API_V2, request);
         }
         #endregion
 
