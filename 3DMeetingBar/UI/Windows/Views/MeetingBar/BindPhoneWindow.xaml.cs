@@ -168,14 +168,14 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                 }
                 // A null result means the SMS was requested, and only then does the countdown
                 // start.
-                string re = Vm.GetIdCode(BindingMobileTextBox.Text.Trim(), CodeType.BINDING_MOBILE);
-                if (re == null)
+                string error = Vm.GetIdCode(BindingMobileTextBox.Text.Trim(), CodeType.BINDING_MOBILE);
+                if (error == null)
                 {
                     SendIdCodeTimer.Start();
                 }
                 else
                 {
-                    MessageBox.MessageBox.Show(re, "提示");
+                    MessageBox.MessageBox.Show(error, "提示");
                 }
             }
 
@@ -255,9 +255,9 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                 {
                     // The trimmed number is sent, as for the code request and as stored in the login
                     // info below.
-                    string re = Vm.WeChatBindingMobile(BindingMobileTextBox.Text.Trim(), BindingCodeTextBox.Text.Trim());
+                    string error = Vm.WeChatBindingMobile(BindingMobileTextBox.Text.Trim(), BindingCodeTextBox.Text.Trim());
 
-                    if (re == null)
+                    if (error == null)
                     {
                         // The login info is updated only after the server accepts the bind.
                         // PersonInfoWindow reads bindMobile "1" and these fields once this dialog
@@ -272,7 +272,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                     }
                     else
                     {
-                        MessageBox.MessageBox.Show(re, "提示");
+                        MessageBox.MessageBox.Show(error, "提示");
                     }
                 }
             }
@@ -306,8 +306,8 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
         {
             // Assumes the sender is a Label whose Tag holds an AreaCode. Anything else throws a
             // NullReferenceException here.
-            Label bd = sender as Label;
-            AreaCode item = bd.Tag as AreaCode;
+            Label label = sender as Label;
+            AreaCode item = label.Tag as AreaCode;
             Vm.CurrentAreaCode = item.code;
             // Marked handled so the click does not also reach the parent element.
             e.Handled = true;
