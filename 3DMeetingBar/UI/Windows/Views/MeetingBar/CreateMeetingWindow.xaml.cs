@@ -72,9 +72,9 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             {
                 if (MessageBoxCustom.Show("绑定手机号后可使用通讯录邀请,可创建群组一键发起会议。", "提示", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                 {
-                    BindPhoneWindow newMeetingWindow = new BindPhoneWindow();
-                    newMeetingWindow.Owner = this;
-                    newMeetingWindow.ShowDialog();
+                    BindPhoneWindow bindPhoneWindow = new BindPhoneWindow();
+                    bindPhoneWindow.Owner = this;
+                    bindPhoneWindow.ShowDialog();
                 }
             }
             else {
@@ -263,9 +263,9 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
 					} else {
 						if (reqMeetingRoomScene.Head.Code == 200) {
 							if (reqMeetingRoomScene.Body != null && reqMeetingRoomScene.Body.Count > 0) {
-								MeetingRoomSceneModel itemMST = reqMeetingRoomScene.Body.First();
-								Vm.ScenedID = itemMST.Id;
-								Vm.Seats = itemMST.Seat;
+								MeetingRoomSceneModel scene = reqMeetingRoomScene.Body.First();
+								Vm.ScenedID = scene.Id;
+								Vm.Seats = scene.Seat;
 							}
 						} else {
 							//Fail
@@ -305,7 +305,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                 ServicesManagers.settingInfo.LastRoomId = Vm.request.roomId;
                 SettingHelper.Instance.ModifySettingInfo(ServicesManagers.settingInfo);
 
-                CreateSurccessFunc(); //刷新会议列表
+                CreateSuccessFunc(); //刷新会议列表
 
                 Close();
             }
@@ -349,10 +349,10 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             Vm.IsOpen = meetingType;
             OpenCheckBox.IsChecked = !meetingType;
             Vm.IsRecord = true;
-            string ret = Vm.GetMeetingRoom();
+            string error = Vm.GetMeetingRoom();
             // Only this exact message cancels opening. Any other failure still shows the dialog,
             // possibly with no room.
-            if (ret == "授权信息验证失败,请重新登录!")
+            if (error == "授权信息验证失败,请重新登录!")
             {
                 return false;
             }
@@ -537,7 +537,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
         internal delegate void CreateSuccessEventHandler();
 
         internal event CreateSuccessEventHandler CreateSuccessEvent;
-        private void CreateSurccessFunc()
+        private void CreateSuccessFunc()
         {
             if (CreateSuccessEvent != null) CreateSuccessEvent();
         }
