@@ -169,8 +169,8 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
         //下载按钮
         private void DownLoadFileButton_OnClick(object sender, RoutedEventArgs e)
         {
-            var sb = (Button)sender;
-            var tag = sb.Tag.ToString();
+            var button = (Button)sender;
+            var tag = button.Tag.ToString();
             var errMesg = Vm.DownLoad(tag);
             if (errMesg != null)
             {
@@ -178,15 +178,15 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             }
             else
             {
-                sb.IsEnabled = false;
+                button.IsEnabled = false;
             }
         }
 
         //打开按钮
         private void OpenFileButton_OnClick(object sender, RoutedEventArgs e)
         {
-            var sb = (Button)sender;
-            var tag = sb.Tag.ToString();
+            var button = (Button)sender;
+            var tag = button.Tag.ToString();
             DirectoryInfo dirInfo = Directory.GetParent(tag);
             System.Diagnostics.Process.Start("Explorer.exe", dirInfo.ToString());
         }
@@ -263,25 +263,25 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
         private void PreviewButton_OnClick(object sender, RoutedEventArgs e)
         {
             var fileId = (sender as Button).Tag.ToString();
-            string urlPath, fileName;
-            var errMesg = Vm.GetFileDelite(fileId, out urlPath, out fileName);
+            string urlPath, suffix;
+            var errMesg = Vm.GetFileDelite(fileId, out urlPath, out suffix);
             if (errMesg == null)
             {
-                if (fileName.ToLower() == "jpg" || fileName.ToLower() == "png")
+                if (suffix.ToLower() == "jpg" || suffix.ToLower() == "png")
                 {
                     if (BrowserWindow.Instance.Init(urlPath, 0))
                     {
                         BrowserWindow.Instance.ShowDialog();
                     }
                 }
-                else if (fileName.ToLower() == "pdf")
+                else if (suffix.ToLower() == "pdf")
                 {
                     if (BrowserWindow.Instance.Init(urlPath, 1))
                     {
                         BrowserWindow.Instance.ShowDialog();
                     }
                 }
-                else if ("mp4;avi;rmvb".Split(';').Contains(fileName.ToLower()))
+                else if ("mp4;avi;rmvb".Split(';').Contains(suffix.ToLower()))
                 {
                     if (BrowserWindow.Instance.Init(urlPath, 2))
                     {
@@ -323,14 +323,14 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
         private void PersonSelectedFunc()
         {
             PersonnelSelectionWindow.Instance.SelectedEvent -= PersonSelectedFunc;
-            List<string> response = new List<string>(PersonnelSelectionWindow.Instance.Vm.SelectedListSource.Select(it => it.id));
+            List<string> selectedIds = new List<string>(PersonnelSelectionWindow.Instance.Vm.SelectedListSource.Select(it => it.id));
 
-            if (response == null || response.Count == 0)
+            if (selectedIds == null || selectedIds.Count == 0)
             {
                 MessageBox.Show("请选择联系人!", "提示");
                 return;
             }
-            var errorMessage = Vm.AddMeetingMembers(response);
+            var errorMessage = Vm.AddMeetingMembers(selectedIds);
             if (errorMessage != null)
             {
                 MessageBox.Show(errorMessage, "提示");
@@ -348,16 +348,16 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                 "jsCallBack.setSize(height, width);" +
                 "}" +
                 "</script>";
-            var body = "<head>" +
+            var head = "<head>" +
                 "<style>body{overflow: visible;}</style>" +
                 "</head>".Trim();
-            htmlBegin = "<html>" + body + script + "<body  style=\"width= 100 % \">";
+            htmlBegin = "<html>" + head + script + "<body  style=\"width= 100 % \">";
             htmlEnd = "</body></html>";
 
             var typing = doc;
-            var filename = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + "EphemeralData" + Path.DirectorySeparatorChar;
-            FileUtility.CheckPath(filename);
-            var path = filename + "meetingRemark.html";
+            var folder = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + "EphemeralData" + Path.DirectorySeparatorChar;
+            FileUtility.CheckPath(folder);
+            var path = folder + "meetingRemark.html";
             using (StreamWriter file = new StreamWriter(path, false, Encoding.UTF8))
             {
                 file.Write(htmlBegin + typing + htmlEnd);
@@ -425,10 +425,10 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             seatBean.seat = seats;
             seatBean.selects = seat_Member;
             Vm.seats = seatBean;
-            var r = Vm.UpdateRoomScene(Vm.MeetingId, Vm.sceneId, SimpleJson.SimpleJson.SerializeObject(seatBean));
-            if (r != null)
+            var error = Vm.UpdateRoomScene(Vm.MeetingId, Vm.sceneId, SimpleJson.SimpleJson.SerializeObject(seatBean));
+            if (error != null)
             {
-                MessageBox.Show(r, "提示");
+                MessageBox.Show(error, "提示");
 
             }
             else
