@@ -354,13 +354,12 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             htmlBegin = "<html>" + head + script + "<body  style=\"width= 100 % \">";
             htmlEnd = "</body></html>";
 
-            var typing = doc;
             var folder = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + "EphemeralData" + Path.DirectorySeparatorChar;
             FileUtility.CheckPath(folder);
             var path = folder + "meetingRemark.html";
             using (StreamWriter file = new StreamWriter(path, false, Encoding.UTF8))
             {
-                file.Write(htmlBegin + typing + htmlEnd);
+                file.Write(htmlBegin + doc + htmlEnd);
             }
             Dispatcher.Invoke(new Action(() =>
             {
