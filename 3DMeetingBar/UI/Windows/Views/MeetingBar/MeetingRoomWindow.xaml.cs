@@ -305,10 +305,10 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             {
                 // Each UTF-8 byte is sent on its own as a signed byte, so a non-ASCII character
                 // reaches the engine as several negative values.
-                byte[] text = (Encoding.GetEncoding("utf-8")).GetBytes(e.Text);
-                for (int i = 0; i < text.Length; i++)
+                byte[] bytes = (Encoding.GetEncoding("utf-8")).GetBytes(e.Text);
+                for (int i = 0; i < bytes.Length; i++)
                 {
-                    UiManager.Instance.m_3dInterface.OnCharacter((sbyte)text[i]);
+                    UiManager.Instance.m_3dInterface.OnCharacter((sbyte)bytes[i]);
                 }
             }
         }
