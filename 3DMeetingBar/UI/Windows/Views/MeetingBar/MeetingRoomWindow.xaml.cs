@@ -385,8 +385,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
         {
             if (UiManager.Instance.State == TdState.Running)
             {
-                int resultKey = KeyUtility.ChangeKeyCode(e.Key, e.KeyboardDevice.Modifiers, MeetingRoomWindow.IsCapsLockOn());
-                UiManager.Instance.m_3dInterface.OnKeyDown(resultKey);
+                UiManager.Instance.m_3dInterface.OnKeyDown(KeyUtility.ChangeKeyCode(e.Key, e.KeyboardDevice.Modifiers, MeetingRoomWindow.IsCapsLockOn()));
             }
         }
 
