@@ -329,7 +329,7 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                 Point p = e.GetPosition(this.MainGrid);
                 // Converted to notches: one standard notch is 120, so 240 gives 2 and a 60 from a
                 // fine-grained wheel gives 0.
-                UiManager.Instance.m_3dInterface.OnWheel((int)p.X, (int)p.Y, e.Delta / 120);
+                UiManager.Instance.m_3dInterface.OnWheel((int)p.X, (int)p.Y, e.Delta / Mouse.MouseWheelDeltaForOneLine);
             }
         }
 
