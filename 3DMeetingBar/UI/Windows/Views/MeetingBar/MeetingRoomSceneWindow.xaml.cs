@@ -88,12 +88,12 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             {
                 if (btn.Content.ToString() == "进入")
                 {
-                    var mid = btn.Tag.ToString();
+                    var roomId = btn.Tag.ToString();
                     //控制器进入会议室
-                    if (!string.IsNullOrWhiteSpace(mid))
+                    if (!string.IsNullOrWhiteSpace(roomId))
                     {
                         // The Tag carries the item's Id; a blank Id never opens the 3D window.
-                        UiManager.Instance.Open3dWindow(TdWindowType.LSRoom, mid, null, null);
+                        UiManager.Instance.Open3dWindow(TdWindowType.LSRoom, roomId, null, null);
                     }
                     else
                     {
@@ -127,13 +127,13 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             // With no scene chosen, next step only closes the window.
             if (Vm.CurrentScene != null)
             {
-                SetSeatWindow change = new SetSeatWindow(Vm.CurrentScene.Id, Vm.CurrentScene.Seat);
+                SetSeatWindow setSeatWindow = new SetSeatWindow(Vm.CurrentScene.Id, Vm.CurrentScene.Seat);
                 // Unsubscribing first keeps the handler attached once even if this code runs again
                 // for the same dialog.
-                change.ConfirmEvent -= ConfirmFunc;
-                change.ConfirmEvent += ConfirmFunc;
-                change.Owner = this;
-                change.ShowDialog();
+                setSeatWindow.ConfirmEvent -= ConfirmFunc;
+                setSeatWindow.ConfirmEvent += ConfirmFunc;
+                setSeatWindow.Owner = this;
+                setSeatWindow.ShowDialog();
             }
         }
 
