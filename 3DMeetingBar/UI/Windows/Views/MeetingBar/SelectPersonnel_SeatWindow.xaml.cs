@@ -140,16 +140,16 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
                 // Only the first selected row is used, even if several rows are marked.
                 var id = Vm.CompanyListSource.Where(it => it.IsSelected).First().id;
                 var userName = Vm.CompanyListSource.Where(it => it.IsSelected).First().nickName;
-                var ret = Vm.CompanyTransfer(id);
+                var error = Vm.CompanyTransfer(id);
                 // A null result from the transfer means success; any other value is the text shown
                 // to the user, and the caller is told false.
-                if (ret == null)
+                if (error == null)
                 {
                     ConfirmFunc(true, userName, id);
                 }
                 else
                 {
-                    _3DMeetingBar.Styles.CustomControl.MessageBox.MessageBox.Show(ret, "提示");
+                    _3DMeetingBar.Styles.CustomControl.MessageBox.MessageBox.Show(error, "提示");
                     ConfirmFunc(false, userName, id);
                 }
             }
