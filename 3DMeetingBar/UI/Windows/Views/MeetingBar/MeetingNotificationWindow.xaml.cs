@@ -61,8 +61,8 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
         {
             // Returns true only when GetMeetingLink yields null, and only on that path is IsCreate
             // set. A non-null link leaves the view model's flag as it was.
-            var link = Vm.GetMeetingLink(meetingId);
-            if (link == null)
+            var error = Vm.GetMeetingLink(meetingId);
+            if (error == null)
             {
               
                 Vm.IsCreate = isCreate;
@@ -79,8 +79,8 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             // Same rule as the shorter overload: the creator, name, time and IsCreate fields are
             // written only when GetMeetingLink yields null. Otherwise none of them change and the
             // method returns false.
-            var link = Vm.GetMeetingLink(meetingId);
-            if (link == null)
+            var error = Vm.GetMeetingLink(meetingId);
+            if (error == null)
             {
                 Vm.Creator = Creator;
                 Vm.MeetingName = meetingName;
