@@ -88,11 +88,11 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             
                 // 存储图片到本地
                 
-                var filepath = AppDomain.CurrentDomain.BaseDirectory + System.IO.Path.DirectorySeparatorChar + @"EphemeralData" + System.IO.Path.DirectorySeparatorChar;
+                var folder = AppDomain.CurrentDomain.BaseDirectory + System.IO.Path.DirectorySeparatorChar + @"EphemeralData" + System.IO.Path.DirectorySeparatorChar;
                 // Every image call writes the same Image.html under EphemeralData, overwriting the
                 // previous page.
-                FileUtility.CheckPath(filepath);
-                string path = filepath  + "Image.html";
+                FileUtility.CheckPath(folder);
+                string path = folder  + "Image.html";
                 using (StreamWriter writer = new StreamWriter(path,false,Encoding.UTF8))
                 {
                     writer.Write(body);
