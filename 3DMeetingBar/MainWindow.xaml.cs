@@ -30,7 +30,7 @@ namespace _3DMeetingBar
     public partial class MainWindow : Window
     {
         internal delegate void MainMenuChangedEventHandler(string type);
-        internal delegate void MainSizeChangedEventHandler(bool flag);
+        internal delegate void MainSizeChangedEventHandler(bool isLarge);
         internal delegate void TitleBackEventHandler();
 
         /// <summary>
@@ -618,8 +618,8 @@ namespace _3DMeetingBar
             exit.Text = "退出";
             exit.Click -= Close;
             exit.Click += Close;
-            System.Windows.Forms.MenuItem[] childen = new System.Windows.Forms.MenuItem[] { open, exit };
-            notifyIcon.ContextMenu = new System.Windows.Forms.ContextMenu(childen);
+            System.Windows.Forms.MenuItem[] children = new System.Windows.Forms.MenuItem[] { open, exit };
+            notifyIcon.ContextMenu = new System.Windows.Forms.ContextMenu(children);
         }
 
         /// <summary>
@@ -676,10 +676,10 @@ namespace _3DMeetingBar
         /// <summary>
         /// MainWindow大小改变时事件
         /// </summary>
-        /// <param name="flag">true 相应大 false 相对小</param>
-        internal void MainSizeChangedFunc(bool flag)
+        /// <param name="isLarge">true 相应大 false 相对小</param>
+        internal void MainSizeChangedFunc(bool isLarge)
         {
-            MainSizeChangedEvent?.Invoke(flag);
+            MainSizeChangedEvent?.Invoke(isLarge);
         }
 
         private void TitleDockPanel_MouseDown(object sender, MouseButtonEventArgs e)
