@@ -60,8 +60,8 @@ namespace _3DMeetingBar.DBHelper
                 // The existence check runs right away against the database, but the writes are
                 // only queued into BatchList. Duplicate ids in ListData therefore both see "not
                 // found" and both queue an INSERT.
-                int Exist = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
-                IsExist = Exist > 0;
+                int count = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
+                IsExist = count > 0;
                
                 SqliteParameterList.Add(SqliteHelper.CreateInParameter("@VersionId", item.versionNo, System.Data.DbType.String, 50));
                 // Existing meetings only get their version number refreshed here; the other detail
@@ -116,8 +116,8 @@ namespace _3DMeetingBar.DBHelper
                 // this relies on the row existing or on the helper returning a non-null value. A
                 // row whose VersionId is blank is also treated as absent and gets a second INSERT
                 // instead of an UPDATE.
-                string memberId = SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()).ToString();
-                if (!string.IsNullOrWhiteSpace(memberId)) IsExist = true;
+                string versionId = SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()).ToString();
+                if (!string.IsNullOrWhiteSpace(versionId)) IsExist = true;
 
                 SqliteParameterList.Add(SqliteHelper.CreateInParameter("@VersionId", item.versionNo, System.Data.DbType.String, 50));
                 SqliteParameterList.Add(SqliteHelper.CreateInParameter("@MeetingName", item.name, System.Data.DbType.String, 50));
@@ -323,8 +323,8 @@ namespace _3DMeetingBar.DBHelper
                 SqliteParameterList.Add(SqliteHelper.CreateInParameter("@MeetingId", item.meetingId, System.Data.DbType.String, 50));
                 SqliteParameterList.Add(SqliteHelper.CreateInParameter("@FileId", item.fileId, System.Data.DbType.String, 50));
                 SqlStr = "SELECT COUNT(1) FROM [MeetingDocument] WHERE [ByMobile]=@ByMobile AND [MeetingId]=@MeetingId AND [FileId]=@FileId";
-                int Exist = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
-                IsExist = Exist > 0;
+                int count = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
+                IsExist = count > 0;
 
                 SqliteParameterList.Add(SqliteHelper.CreateInParameter("@FileName", item.fileName, System.Data.DbType.String, 50));
                 SqliteParameterList.Add(SqliteHelper.CreateInParameter("@FileSize", item.fileSize, System.Data.DbType.String, 50));
@@ -416,8 +416,8 @@ namespace _3DMeetingBar.DBHelper
             // The count check only decides whether to run the update; an UPDATE matching no rows
             // would have no effect anyway.
             string SqlStr = "SELECT COUNT(1) FROM [MeetingDocument] WHERE [ByMobile]=@ByMobile AND [FileId]=@FileId";
-            int Exist = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
-            IsExist = Exist > 0;
+            int count = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
+            IsExist = count > 0;
             if (IsExist)
             {
                 // Matching is done on FileId alone, across all of this user's meetings, so every
@@ -485,8 +485,8 @@ namespace _3DMeetingBar.DBHelper
             SqliteParameterList.Add(SqliteHelper.CreateInParameter("@FileId", fileId, System.Data.DbType.String, 50));
             SqliteParameterList.Add(SqliteHelper.CreateInParameter("@MeetingId", meetingId, System.Data.DbType.String, 50));
             string SqlStr = "SELECT COUNT(1) FROM [MeetingDocument] WHERE [ByMobile]=@ByMobile AND [FileId]=@FileId AND [MeetingId]=@MeetingId";
-            int Exist = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
-            IsExist = Exist > 0;
+            int count = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
+            IsExist = count > 0;
             SqliteParameterList.Add(SqliteHelper.CreateInParameter("@IsDownLoad", true, System.Data.DbType.Boolean, 50));
             SqliteParameterList.Add(SqliteHelper.CreateInParameter("@SaveWay", saveWay, System.Data.DbType.String, 50));
             if (IsExist)
@@ -513,13 +513,13 @@ namespace _3DMeetingBar.DBHelper
             // are assumed to belong to the same meeting. Stored documents whose FileId is not in
             // the incoming list are collected and removed in one batch.
             List<MeetingDocument> listAll = GetMeetingDocumentList<MeetingDocument>(ListData[0].meetingId);
-            List<MeetingDocument> isDeleteData = new List<MeetingDocument>();
+            List<MeetingDocument> toDelete = new List<MeetingDocument>();
             listAll.ForEach(it =>
             {
                 if (ListData.Where(DataItem => DataItem.fileId == it.fileId).Count() < 1)
-                    isDeleteData.Add(it);
+                    toDelete.Add(it);
             });
-            DeleteMeetingDocumentItemByBatch(isDeleteData);
+            DeleteMeetingDocumentItemByBatch(toDelete);
         }
         #endregion
 
@@ -543,8 +543,8 @@ namespace _3DMeetingBar.DBHelper
                 SqliteParameterList.Add(SqliteHelper.CreateInParameter("@MeetingId", item.meetingId, System.Data.DbType.String, 50));
                 SqliteParameterList.Add(SqliteHelper.CreateInParameter("@MemberId", item.memberId, System.Data.DbType.String, 50));
                 SqlStr = "SELECT COUNT(1) FROM [MeetingParticipant] WHERE [ByMobile]=@ByMobile AND [MeetingId]=@MeetingId AND [MemberId]=@MemberId";
-                int Exist = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
-                IsExist = Exist > 0;
+                int count = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
+                IsExist = count > 0;
                 string nickName = string.Empty;
                 // The display name prefers the phone book nickname, then the phone book real name,
                 // and finally the real name sent with the participant.
@@ -610,8 +610,8 @@ namespace _3DMeetingBar.DBHelper
                     SqliteParameterList.Add(SqliteHelper.CreateInParameter("@MeetingId", meetingId, System.Data.DbType.String, 50));
                     SqliteParameterList.Add(SqliteHelper.CreateInParameter("@MemberId", phoneBookItem.id, System.Data.DbType.String, 50));
                     SqlStr = "SELECT COUNT(1) FROM [MeetingParticipant] WHERE [ByMobile]=@ByMobile AND [MeetingId]=@MeetingId AND [MemberId]=@MemberId";
-                    int Exist = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
-                    IsExist = Exist > 0;
+                    int count = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
+                    IsExist = count > 0;
                     SqliteParameterList.Add(SqliteHelper.CreateInParameter("@NickName", phoneBookItem.nickName, System.Data.DbType.String, 50));
                     SqliteParameterList.Add(SqliteHelper.CreateInParameter("@RealName", phoneBookItem.realName, System.Data.DbType.String, 50));
                     SqliteParameterList.Add(SqliteHelper.CreateInParameter("@MemberHeadImg", phoneBookItem.headImg, System.Data.DbType.String, 50));
@@ -649,8 +649,8 @@ namespace _3DMeetingBar.DBHelper
             SqliteParameterList.Add(SqliteHelper.CreateInParameter("@MeetingId", meetingId, System.Data.DbType.String, 50));
             SqliteParameterList.Add(SqliteHelper.CreateInParameter("@MemberId", memberId, System.Data.DbType.String, 50));
             string SqlStr = "SELECT COUNT(1) FROM [MeetingParticipant] WHERE [ByMobile]=@ByMobile AND [MeetingId]=@MeetingId AND [MemberId]=@MemberId";
-            int Exist = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
-            IsExist = Exist > 0;
+            int count = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
+            IsExist = count > 0;
             SqliteParameterList.Add(SqliteHelper.CreateInParameter("@NickName", name, System.Data.DbType.String, 50));
             if (IsExist)
             {
@@ -679,8 +679,8 @@ namespace _3DMeetingBar.DBHelper
             SqliteParameterList.Add(SqliteHelper.CreateInParameter("@MeetingId", meetingId, System.Data.DbType.String, 50));
             SqliteParameterList.Add(SqliteHelper.CreateInParameter("@MemberId", memberId, System.Data.DbType.String, 50));
             string SqlStr = "SELECT COUNT(1) FROM [MeetingParticipant] WHERE [ByMobile]=@ByMobile AND [MeetingId]=@MeetingId AND [MemberId]=@MemberId";
-            int Exist = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
-            IsExist = Exist > 0;
+            int count = Convert.ToInt32(SqliteHelper.ExecuteScalar(SqlStr, SqliteParameterList.ToArray()));
+            IsExist = count > 0;
             SqliteParameterList.Add(SqliteHelper.CreateInParameter("@MemberHeadImg", HeadImg, System.Data.DbType.String, 50));
             if (IsExist)
             {
