@@ -41,7 +41,7 @@ namespace _3DMeetingBar.DBHelper
         internal bool ModifyCompanyList(CompanyInfo companyData)
         {
             //插入公司信息
-            bool blnHaving = false;
+            bool exists = false;
             List<SQLiteParameter> listparams = new List<SQLiteParameter>();
             listparams.Add(SqliteHelper.CreateInParameter("@ByMobile", ServicesManagers.loginInfo.mobile, DbType.String, 50));
             //判断表里是否已经存在当前账号的公司记录
@@ -49,14 +49,14 @@ namespace _3DMeetingBar.DBHelper
             // At this point only @ByMobile is bound. The other parameters are added after the
             // count query.
             int count = Convert.ToInt32(SqliteHelper.ExecuteScalar(strsql, listparams.ToArray()));
-            blnHaving = count > 0;
+            exists = count > 0;
             listparams.Add(SqliteHelper.CreateInParameter("@CompanyId", companyData.id, DbType.String, 50));
             listparams.Add(SqliteHelper.CreateInParameter("@CompanyName", companyData.name, DbType.String, 50));
             listparams.Add(SqliteHelper.CreateInParameter("@VersionNo", companyData.versionNo, DbType.String, 50));
             
             // Each mobile keeps a single CompanyInfo row. An update overwrites its company id,
             // name and version but leaves [count] unchanged.
-            if (blnHaving)
+            if (exists)
             {
                 strsql = @"UPDATE [CompanyInfo] SET [CompanyId]=@CompanyId,[CompanyName]=@CompanyName,[VersionNo]=@VersionNo WHERE [ByMobile]=@ByMobile";
             }
@@ -68,9 +68,9 @@ namespace _3DMeetingBar.DBHelper
                 strsql = @"INSERT INTO [CompanyInfo]([ByMobile],[CompanyId],[CompanyName],[VersionNo],[count])
                         VALUES(@ByMobile,@CompanyId,@CompanyName,@VersionNo,@count)";
             }
-            int blnResult = SqliteHelper.ExecuteNonQuery(strsql, listparams.ToArray());
+            int rows = SqliteHelper.ExecuteNonQuery(strsql, listparams.ToArray());
             // Success means at least one row was affected.
-            if (blnResult > 0)
+            if (rows > 0)
                 return true;
             else
                 return false;
@@ -83,7 +83,7 @@ namespace _3DMeetingBar.DBHelper
         /// <returns></returns>
         internal bool ModifyCompanyListCount(string CompanyId, string count)
         {
-            bool blnHaving = false;
+            bool exists = false;
             List<SQLiteParameter> listparams = new List<SQLiteParameter>();
             listparams.Add(SqliteHelper.CreateInParameter("@ByMobile", ServicesManagers.loginInfo.mobile, DbType.String, 50));
             listparams.Add(SqliteHelper.CreateInParameter("@CompanyId", CompanyId, DbType.String, 50));
@@ -92,9 +92,9 @@ namespace _3DMeetingBar.DBHelper
             // Unlike ModifyCompanyList, this check needs both the mobile and the company id to
             // match.
             int countHaving = Convert.ToInt32(SqliteHelper.ExecuteScalar(strsql, listparams.ToArray()));
-            blnHaving = countHaving > 0;
+            exists = countHaving > 0;
             listparams.Add(SqliteHelper.CreateInParameter("@count", count, DbType.String, 50));
-            if (blnHaving)
+            if (exists)
             {
                 strsql = @"UPDATE [CompanyInfo] SET [count]=@count WHERE [ByMobile]=@ByMobile AND [CompanyId]=@CompanyId";
             }
@@ -104,8 +104,8 @@ namespace _3DMeetingBar.DBHelper
                 // gets no count, and false is returned.
                 return false;
             }
-            int blnResult = SqliteHelper.ExecuteNonQuery(strsql, listparams.ToArray());
-            if (blnResult > 0)
+            int rows = SqliteHelper.ExecuteNonQuery(strsql, listparams.ToArray());
+            if (rows > 0)
                 return true;
             else
                 return false;
@@ -142,8 +142,8 @@ namespace _3DMeetingBar.DBHelper
                 listparams.Add(SqliteHelper.CreateInParameter("@MemberId", companyGroupIteminfo.memberId, DbType.String, 50));
                 string strsql = @"INSERT INTO [GroupMemberList]([ByMobile],[GroupId],[MemberId])
                         VALUES(@ByMobile,@GroupId,@MemberId)";
-                int blnResult = SqliteHelper.ExecuteNonQuery(strsql, listparams.ToArray());
-                if (!(blnResult > 0))
+                int rows = SqliteHelper.ExecuteNonQuery(strsql, listparams.ToArray());
+                if (!(rows > 0))
                     return false;
             }
 
