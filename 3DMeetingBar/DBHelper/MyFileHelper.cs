@@ -78,10 +78,10 @@ namespace _3DMeetingBar.DBHelper
                     strSql = @"INSERT INTO [FileList]([ByMobile],[FileId],[FileName],[Status],[IsConverted],[FileSize],[Time],[IsDownLoad],[FileType],[SaveWay])
                         VALUES(@ByMobile,@FileId,@FileName,@Status,@IsConverted,@FileSize,@Time,@IsDownLoad,@FileType,@SaveWay)";
                 }
-                int i = SqliteHelper.ExecuteNonQuery(strSql, parms.ToArray());
+                int rows = SqliteHelper.ExecuteNonQuery(strSql, parms.ToArray());
                 // A write that affects no rows stops the loop and reports failure for the whole
                 // list.
-                if (i <= 0)
+                if (rows <= 0)
                     return false;
             }
             return true;
@@ -127,8 +127,8 @@ namespace _3DMeetingBar.DBHelper
                     strSql = @"INSERT INTO [FileList]([ByMobile],[FileId],[FileName],[Status],[IsConverted],[FileSize],[Time],[IsDownLoad],[FileType],[SaveWay])
                         VALUES(@ByMobile,@FileId,@FileName,@Status,@IsConverted,@FileSize,@Time,@IsDownLoad,@FileType,@SaveWay)";
                 }
-                int i = SqliteHelper.ExecuteNonQuery(strSql, parms.ToArray());
-                if (i <= 0)
+                int rows = SqliteHelper.ExecuteNonQuery(strSql, parms.ToArray());
+                if (rows <= 0)
                     return false;
             }
             return true;
@@ -191,8 +191,8 @@ namespace _3DMeetingBar.DBHelper
             parms.Add(SqliteHelper.CreateInParameter("@FileId", fileId, DbType.String, 50));
             // This removes the row entirely. DeleteFileItemBYID, by contrast, only clears the
             // downloaded flag.
-            string strWhere = "DELETE FROM [FileList] WHERE[ByMobile] = @ByMobile AND[FileId] = @FileId";
-            SqliteHelper.ExecuteScalar(strWhere, parms.ToArray());
+            string strSql = "DELETE FROM [FileList] WHERE[ByMobile] = @ByMobile AND[FileId] = @FileId";
+            SqliteHelper.ExecuteScalar(strSql, parms.ToArray());
             // The result is true whether or not a row matched the id.
             return true;
         }
@@ -258,8 +258,8 @@ namespace _3DMeetingBar.DBHelper
                 // written.
                 return false;
             }
-            int i = SqliteHelper.ExecuteNonQuery(strSql, parms.ToArray());
-            return (i > 0);
+            int rows = SqliteHelper.ExecuteNonQuery(strSql, parms.ToArray());
+            return (rows > 0);
         }
 
         /// <summary>
@@ -292,8 +292,8 @@ namespace _3DMeetingBar.DBHelper
                 // is not recorded.
                 return false;
             }
-            int i = SqliteHelper.ExecuteNonQuery(strSql, parms.ToArray());
-            return (i > 0);
+            int rows = SqliteHelper.ExecuteNonQuery(strSql, parms.ToArray());
+            return (rows > 0);
         }
     }
 }

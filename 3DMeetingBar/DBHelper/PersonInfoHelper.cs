@@ -79,12 +79,12 @@ namespace _3DMeetingBar.DBHelper
                         VALUES(@mobile,@areaCode,@id,@versionNo,@result,@remarks,@createDate,@updateDate,@version,@delFlag,@password,@unionId,@device,@newMobile,@realName,@position,@headImg,@userType,@platformCode,@bindWx,@companyGroupId)";
             }
 
-            int i = SqliteHelper.ExecuteNonQuery(strSql, parms.ToArray());
+            int rows = SqliteHelper.ExecuteNonQuery(strSql, parms.ToArray());
             // The in-memory current user is replaced only after a row was written. If no row is
             // written, it keeps its earlier value.
-            if (i > 0)
+            if (rows > 0)
                 ServicesManagers.UserDetail = Data;
-            return i > 0;
+            return rows > 0;
         }
 
         /// <summary>
