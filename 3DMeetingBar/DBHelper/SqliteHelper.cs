@@ -31,8 +31,8 @@ namespace _3DMeetingBar.DBHelper
         {
             if (!String.IsNullOrEmpty(DbPath) && !Directory.Exists(DbPath)) Directory.CreateDirectory(DbPath);
             dbName = dbName == null ? "MeetingBarData.s3db" : dbName;
-            string baseDir = Path.Combine(DbPath, dbName);
-            string connectionString = "DataSource = " + baseDir;
+            string dbFile = Path.Combine(DbPath, dbName);
+            string connectionString = "DataSource = " + dbFile;
             return new SQLiteConnection(connectionString);
         }
 
