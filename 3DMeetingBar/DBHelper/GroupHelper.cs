@@ -179,7 +179,7 @@ namespace _3DMeetingBar.DBHelper
 
         internal bool ModifyGroupMemberList(List<GroupMemberListInfo> ListData)
         {
-            bool flag = false;
+            bool saved = false;
             bool Exist = false;
 
             // A null list writes nothing and returns false.
@@ -216,9 +216,9 @@ namespace _3DMeetingBar.DBHelper
                 // batch below, so the group row must already exist or the count is skipped.
                 if (ListData.Count > 0)
                     ModifyGroupListCount(ListData[0].memberGroupId, ListData.Count().ToString());
-                flag = SqliteHelper.ExecuteNonQueryBatch(SqlParameterKeyValues);
+                saved = SqliteHelper.ExecuteNonQueryBatch(SqlParameterKeyValues);
             }
-            return flag;
+            return saved;
         }
 
         public bool DeleteGroupMember(string GroupId)
