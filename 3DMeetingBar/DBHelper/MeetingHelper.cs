@@ -43,7 +43,6 @@ namespace _3DMeetingBar.DBHelper
         /// <returns>成功失败</returns>
         internal bool ModifyMeetingList(List<MeetingListInfo> ListData,ref List<string> MeetingIds)
         {
-            bool IsSuccess = false;
             bool IsExist = false;
             List<SQLiteParameter> SqliteParameterList;
             List<KeyValuePair<string, List<SQLiteParameter>>> BatchList = new List<KeyValuePair<string, List<SQLiteParameter>>>();
@@ -94,8 +93,7 @@ namespace _3DMeetingBar.DBHelper
             }
             // All queued statements are handed over together; an empty ListData produces an empty
             // batch.
-            IsSuccess = SqliteHelper.ExecuteNonQueryBatch(BatchList);
-            return IsSuccess;
+            return SqliteHelper.ExecuteNonQueryBatch(BatchList);
         }
         /// <summary>
         /// 增删改会议详情集合
@@ -234,7 +232,6 @@ namespace _3DMeetingBar.DBHelper
         public bool DeleteAllMeetingItemByBatch()
         {
             List<KeyValuePair<string, List<SQLiteParameter>>> BatchList = new List<KeyValuePair<string, List<SQLiteParameter>>>();
-            bool IsSuccess = false;
             //会议详情
             string SqlStr = "DELETE FROM [MeetingDetailList]";
             // There is no ByMobile filter here, so cached meetings of every user on this machine
@@ -246,8 +243,7 @@ namespace _3DMeetingBar.DBHelper
             //会议参会人员
             SqlStr = "DELETE FROM [MeetingParticipant]";
             BatchList.Add(new KeyValuePair<string, List<SQLiteParameter>>(SqlStr, null));
-            IsSuccess = SqliteHelper.ExecuteNonQueryBatch(BatchList);
-            return IsSuccess;
+            return SqliteHelper.ExecuteNonQueryBatch(BatchList);
         }
         /// <summary>
         /// 批量删除一场会议(会议详细、会议文件、会议参会人员)
@@ -258,7 +254,6 @@ namespace _3DMeetingBar.DBHelper
         {
             List<SQLiteParameter> SqliteParameterList;
             List<KeyValuePair<string, List<SQLiteParameter>>> BatchList = new List<KeyValuePair<string, List<SQLiteParameter>>>();
-            bool IsSuccess = false;
            
             SqliteParameterList = new List<SQLiteParameter>();
             SqliteParameterList.Add(SqliteHelper.CreateInParameter("@ByMobile", ServicesManagers.loginInfo.mobile, System.Data.DbType.String, 50));
@@ -279,9 +274,7 @@ namespace _3DMeetingBar.DBHelper
             BatchList.Add(new KeyValuePair<string, List<SQLiteParameter>>(SqlStr, SqliteParameterList));
 
          
-            IsSuccess = SqliteHelper.ExecuteNonQueryBatch(BatchList);
-
-            return IsSuccess;
+            return SqliteHelper.ExecuteNonQueryBatch(BatchList);
         }
         /// <summary>
         /// 设置会议状态
@@ -311,7 +304,6 @@ namespace _3DMeetingBar.DBHelper
             // The file list is read once before the loop so that download state and save path
             // already known elsewhere can be carried into new document rows.
             var fileList = new List<FileItem>(MyFileHelper.Instance.GetFileList<FileItem>());
-            bool IsSuccess = false;
             bool IsExist = false;
             List<SQLiteParameter> SqliteParameterList;
             List<KeyValuePair<string, List<SQLiteParameter>>> BatchList = new List<KeyValuePair<string, List<SQLiteParameter>>>();
@@ -353,8 +345,7 @@ namespace _3DMeetingBar.DBHelper
                     BatchList.Add(new KeyValuePair<string, List<SQLiteParameter>>(SqlStr, SqliteParameterList));
                 }
             }
-            IsSuccess = SqliteHelper.ExecuteNonQueryBatch(BatchList);
-            return IsSuccess;
+            return SqliteHelper.ExecuteNonQueryBatch(BatchList);
         }
         #endregion
 
@@ -531,7 +522,6 @@ namespace _3DMeetingBar.DBHelper
         /// <returns>成功失败</returns>
         internal bool ModifyMeetingParticipantList(List<MeetingParticipant> ListData)
         {
-            bool IsSuccess = false;
             bool IsExist = false;
             List<SQLiteParameter> SqliteParameterList;
             List<KeyValuePair<string, List<SQLiteParameter>>> BatchList = new List<KeyValuePair<string, List<SQLiteParameter>>>();
@@ -582,8 +572,7 @@ namespace _3DMeetingBar.DBHelper
                     BatchList.Add(new KeyValuePair<string, List<SQLiteParameter>>(SqlStr, SqliteParameterList));
                 }
             }
-            IsSuccess = SqliteHelper.ExecuteNonQueryBatch(BatchList);
-            return IsSuccess;
+            return SqliteHelper.ExecuteNonQueryBatch(BatchList);
         }
         /// <summary>
         /// 增删改会议参会人员集合
@@ -593,7 +582,6 @@ namespace _3DMeetingBar.DBHelper
         /// <returns>成功失败</returns>
         internal bool ModifyMeetingParticipantList(string meetingId,List<string> ListData)
         {
-            bool IsSuccess = false;
             bool IsExist = false;
             List<SQLiteParameter> SqliteParameterList;
             List<KeyValuePair<string, List<SQLiteParameter>>> BatchList = new List<KeyValuePair<string, List<SQLiteParameter>>>();
@@ -631,8 +619,7 @@ namespace _3DMeetingBar.DBHelper
                 }
                 
             }
-            IsSuccess = SqliteHelper.ExecuteNonQueryBatch(BatchList);
-            return IsSuccess;
+            return SqliteHelper.ExecuteNonQueryBatch(BatchList);
         }
         /// <summary>
         /// 修改会议参会人员名字

@@ -42,7 +42,6 @@ namespace _3DMeetingBar.DBHelper
             bool IsExist = false;
             List<SQLiteParameter> SqlParams;
             List<KeyValuePair<string, List<SQLiteParameter>>> list = new List<KeyValuePair<string, List<SQLiteParameter>>>();
-            bool bResult = false;
             string sql = "";
             foreach (PhoneBookItemInfo item in ListData)
             {
@@ -86,8 +85,7 @@ namespace _3DMeetingBar.DBHelper
             }
             // All statements go through one batch; an empty ListData produces no statements and
             // yields false, not true.
-            bResult = SqliteHelper.ExecuteNonQueryBatch(list);
-            return bResult;
+            return SqliteHelper.ExecuteNonQueryBatch(list);
         }
         /// <summary>
         /// 添加通讯录详情列表
@@ -97,7 +95,6 @@ namespace _3DMeetingBar.DBHelper
             // Upserts full contact details for the current account; every column is written,
             // overwriting any earlier values.
             bool IsExist = false;
-            bool bResult = false;
             List<SQLiteParameter> SqlParams;
             List<KeyValuePair<string, List<SQLiteParameter>>> list = new List<KeyValuePair<string, List<SQLiteParameter>>>();
             string sql = "";
@@ -138,8 +135,7 @@ namespace _3DMeetingBar.DBHelper
                     list.Add(new KeyValuePair<string, List<SQLiteParameter>>(sql, SqlParams));
                 }
             }
-            bResult = SqliteHelper.ExecuteNonQueryBatch(list);
-            return bResult;
+            return SqliteHelper.ExecuteNonQueryBatch(list);
         }
         /// <summary>
         /// 获取通讯录信息

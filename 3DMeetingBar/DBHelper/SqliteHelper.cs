@@ -191,8 +191,7 @@ namespace _3DMeetingBar.DBHelper
                 using (SQLiteCommand command = CreateCommand(commandText, CommandType.Text, connection, paramList))
                 {
 
-                    object result = command.ExecuteScalar();
-                    return result;
+                    return command.ExecuteScalar();
                 }
 
             }
