@@ -40,7 +40,6 @@ namespace _3DMeetingBar.DBHelper
 
         internal bool ModifyGroupList(List<GroupItemInfo> ListData, ref List<string> GroupIds)
         {
-            bool flag = false;
             bool Exist = false;
             List<SQLiteParameter> dbParameterList;
             List<KeyValuePair<string, List<SQLiteParameter>>> SqlParameterKeyValues = new List<KeyValuePair<string, List<SQLiteParameter>>>();
@@ -87,9 +86,7 @@ namespace _3DMeetingBar.DBHelper
             }
               // All upserts are queued first and written in one batch call. If ListData is empty,
               // the batch is run with no statements.
-              flag = SqliteHelper.ExecuteNonQueryBatch(SqlParameterKeyValues);
-            
-            return flag;
+              return SqliteHelper.ExecuteNonQueryBatch(SqlParameterKeyValues);
         }
 
         internal bool ModifyGroupListCount(string GroupId,string count)
@@ -158,7 +155,7 @@ namespace _3DMeetingBar.DBHelper
 
             // The DELETE is issued through ExecuteScalar, and its result is not read. This method
             // returns true whatever the outcome.
-            Object obj = SqliteHelper.ExecuteScalar(sql, dbParameterList.ToArray());
+            SqliteHelper.ExecuteScalar(sql, dbParameterList.ToArray());
 
             return true;
         }
@@ -239,7 +236,7 @@ namespace _3DMeetingBar.DBHelper
             { 
                 sql = @"DELETE FROM[GroupMemberList] WHERE[ByMobile] = @ByMobile AND[GroupId] = @GroupId";
 
-                Object obj = SqliteHelper.ExecuteScalar(sql, dbParameterList.ToArray());
+                SqliteHelper.ExecuteScalar(sql, dbParameterList.ToArray());
             }
 
             return true;
