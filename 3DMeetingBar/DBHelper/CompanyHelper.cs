@@ -171,12 +171,11 @@ namespace _3DMeetingBar.DBHelper
             // run.
             string strsql = "SELECT COUNT(1) FROM [GroupMemberList] WHERE [ByMobile]=@ByMobile AND [GroupId]=@GroupId";
             int count = Convert.ToInt32(SqliteHelper.ExecuteScalar(strsql, listparams.ToArray()));
-            bool blnhaving = count > 0;
-            if (blnhaving)
+            if (count > 0)
             {
                 // Removes every member row of this group for the current mobile.
                 strsql = "DELETE FROM[GroupMemberList] WHERE[ByMobile] = @ByMobile AND[GroupId] = @GroupId";
-                object blnResult = SqliteHelper.ExecuteScalar(strsql, listparams.ToArray());
+                SqliteHelper.ExecuteScalar(strsql, listparams.ToArray());
             }
             // Always returns true, whether or not any rows existed.
             return true;

@@ -39,7 +39,6 @@ namespace _3DMeetingBar.DBHelper
             string sql = "SELECT COUNT(1) FROM [SettingInfo] WHERE [Mobile]=@Mobile";
             int count = Convert.ToInt32(SqliteHelper.ExecuteScalar(sql, SqlParams.ToArray()));
             IsExist = count > 0;
-            var exePath = AppDomain.CurrentDomain.BaseDirectory;
             SqlParams.Add(SqliteHelper.CreateInParameter("@SavePath", settingInfo.SavePath, DbType.String, 50));
             SqlParams.Add(SqliteHelper.CreateInParameter("@Sound", settingInfo.Sound, DbType.Boolean, 50));
             SqlParams.Add(SqliteHelper.CreateInParameter("@Notice", settingInfo.Notice, DbType.Boolean, 50));
