@@ -50,10 +50,10 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
         #endregion
 
         /// <summary>
-        /// type is true only when the transfer succeeded. ISExits passes Vm.IsExits through on
+        /// succeeded is true only when the transfer succeeded. isExits passes Vm.IsExits through on
         /// success and is false otherwise.
         /// </summary>
-        internal delegate void AttornEventHandler(bool type, bool ISExits = false);
+        internal delegate void AttornEventHandler(bool succeeded, bool isExits = false);
 
         internal event AttornEventHandler AttornEvent;
 
@@ -127,9 +127,9 @@ namespace _3DMeetingBar.UI.UserControls.Views.Group
             return true;
         }
 
-        private void AttornFunc(bool type,bool ISExits=false)
+        private void AttornFunc(bool succeeded,bool isExits=false)
         {
-            AttornEvent?.Invoke(type, ISExits);
+            AttornEvent?.Invoke(succeeded, isExits);
         }
     }
 }

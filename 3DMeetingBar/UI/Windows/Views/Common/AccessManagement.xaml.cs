@@ -131,16 +131,16 @@ namespace _3DMeetingBar.UI.Windows.Views.Common
            }
         }
         /// <summary>
-        /// Unhooks from AttornUc.Instance; type true means the transfer worked, so the user is no
-        /// longer creator, and ISExits also quits the company.
+        /// Unhooks from AttornUc.Instance; succeeded true means the transfer worked, so the user is no
+        /// longer creator, and isExits also quits the company.
         /// </summary>
-        private void AttornFunc(bool type, bool ISExits=false)
+        private void AttornFunc(bool succeeded, bool isExits=false)
         {
             AttornUc.Instance.AttornEvent -= AttornFunc;
-            if (type)
+            if (succeeded)
             {
                 Vm.CurrentItem.IsCreate = false;
-                if (ISExits)
+                if (isExits)
                 {
                     // As for a plain member's exit: on failure the list is reloaded and the error
                     // is shown.
