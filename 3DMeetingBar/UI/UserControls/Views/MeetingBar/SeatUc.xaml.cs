@@ -31,9 +31,9 @@ namespace _3DMeetingBar.UI.UserControls.Views.MeetingBar
             window.ShowDialog();
         }
 
-        private void ConfirmFunc(bool type, string name, string id)
+        private void ConfirmFunc(bool succeeded, string name, string id)
         {
-            if (!type) return;
+            if (!succeeded) return;
             // 换人时原来的人员可以再安排到别的座位
             if (!string.IsNullOrWhiteSpace(Vm.MemberID) && Vm.MemberID != id)
                 ServicesManagers.LstParticipantIds.Remove(Vm.MemberID);

@@ -29,10 +29,10 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
         /// <summary>
         /// 返回事件参数 userId + 名称
         /// </summary>
-        /// <param name="type">true 有数据</param>
+        /// <param name="succeeded">true 有数据</param>
         /// <param name="name">昵称</param>
         /// <param name="id">userId</param>
-        internal delegate void ConfirmEventHandler(bool type, string name, string id);
+        internal delegate void ConfirmEventHandler(bool succeeded, string name, string id);
 
         /// <summary>
         /// 回调事件
@@ -171,10 +171,10 @@ namespace _3DMeetingBar.UI.Windows.Views.MeetingBar
             return true;
         }
 
-        private void ConfirmFunc(bool type, string name, string id)
+        private void ConfirmFunc(bool succeeded, string name, string id)
         {
             // Nothing happens when no handler is attached.
-            ConfirmEvent?.Invoke(type, name, id);
+            ConfirmEvent?.Invoke(succeeded, name, id);
         }
     }
 }
